@@ -98,10 +98,10 @@ namespace Selneto.Applications.A0300
                 {
                     // Does it (the instance identifier directory) really exist in the registry?
                     if (!JSConfigManager.RegistryEntryExists(
-                        bLocalMachine: false,
-                        assignJSInstalledProductsKeyName: "",
-                        testSubkeyInRegistry: JSGItems.CKeyInstallationDirectory,
-                        showMessages: true)
+                        sUseUserRelatedFirst: false,
+                        sSubKey: "",
+                        sValueKeyName: JSGItems.CKeyInstallationDirectory,
+                        sIgnoreRegistryPermissions: true)
                         )
                     {
                         // The topmost splash screen is closed first so it does not cover the modal

@@ -693,6 +693,7 @@ namespace Selneto.Applications.CompanySpecificItems
                 {
                     RudimentaryInitialization(ref sNameOfCompanyLong, ref sNameOfCompanyShort, ref sNameShortNameOfApplicationInSoftware, ref sFilenameOfIcon, ref sRegistryMainKey);
                 }
+                PCountryInfos = new CountryInfos(CNameOfCountryInfosResource, true);
 
                 if (JSGItems.PDebugStartup)
                 {

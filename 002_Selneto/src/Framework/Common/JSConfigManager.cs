@@ -556,7 +556,7 @@ public class JSConfigManager
 	/// An empty key name returns false before anything is deleted. A subkey that does not exist
 	/// returns true, just as a successful delete does.
 	/// </summary>
-	public static bool DeleteRegistrySubKeyTree(bool sUserRelated, string sSubKey, string sKeyName, bool sIgnoreRegistryPermissions)
+	public static bool DeleteRegistrySubKeyTree(bool sUserRelated, string sSubKey, string sKeyName, bool sIgnoreRegistryPermissions = true)
 	{
 		try
 		{
@@ -757,7 +757,7 @@ public class JSConfigManager
 	/// nothing, the machine hive is tried at the same path. Only if both are empty is the default
 	/// returned.
 	/// </summary>
-	public static string ReadStringRegistryKey(bool sUseUserRelatedFirst, string sSubKey, string sValueKeyName, string sDefaultValue, bool sIgnoreRegistryPermissions)
+	public static string ReadStringRegistryKey(bool sUseUserRelatedFirst, string sSubKey, string sValueKeyName, string sDefaultValue = "", bool sIgnoreRegistryPermissions = true)
 	{
 		try
 		{
@@ -872,7 +872,7 @@ public class JSConfigManager
 		}
 	}
 
-	public static bool? ReadBoolRegistryKey(bool sUseUserRelatedFirst, string sSubKey, string sValueKeyName, bool? sDefaultValue, bool sIgnoreRegistryPermissions)
+	public static bool? ReadBoolRegistryKey(bool sUseUserRelatedFirst, string sSubKey, string sValueKeyName, bool? sDefaultValue, bool sIgnoreRegistryPermissions = true)
 	{
 		try
 		{
@@ -904,7 +904,7 @@ public class JSConfigManager
 		}
 	}
 
-	public static bool SetStringRegistryKey(bool sUserRelated, string sSubKey, string sValueKeyName, string sKeyValue, bool sIgnoreRegistryPermissions)
+	public static bool SetStringRegistryKey(bool sUserRelated, string sSubKey, string sValueKeyName, string sKeyValue, bool sIgnoreRegistryPermissions = true)
 	{
 		try
 		{
@@ -1416,7 +1416,7 @@ public class JSConfigManager
 	/// pattern includes the closing quote, so key="A\B" matches only that key. The prefix pattern
 	/// has no closing quote, so key="A\B also removes key="A\Bx" and key="A\B\C".
 	/// </summary>
-	public bool DeleteKeyInConfigFile(bool sIsUserPreference, string sKeyNameExact, string sKeyNameStartsWith)
+	public bool DeleteKeyInConfigFile(bool sIsUserPreference, string sKeyNameExact, string sKeyNameStartsWith = "")
 	{
 		try
 		{
@@ -1842,7 +1842,7 @@ public class JSConfigManager
 		return SetIntPreference(sIsUserPreference, "", sValueKeyName, sValue);
 	}
 
-	public long? GetLongPreference(bool sUseUserRelatedPreferenceFirst, string sKeyPath, string sValueKeyName, long? sDefaultValue)
+	public long? GetLongPreference(bool sUseUserRelatedPreferenceFirst, string sKeyPath, string sValueKeyName, long? sDefaultValue = null)
 	{
 		long? result = sDefaultValue;
 		try

@@ -48,7 +48,7 @@ namespace Selneto.Framework.Common
 		/// <summary>
 		/// Checks whether the mutex exists without creating it
 		/// </summary>
-		public static bool MutexExists(string mutexName, bool isGlobalMutex)
+		public static bool MutexExists(string mutexName, bool isGlobalMutex = false)
 			{
 			try
 				{

@@ -1231,7 +1231,7 @@ namespace Selneto.Framework.Common
         /// <param name="sDirectoryPath">Directory path</param>
         /// <param name="sDropExistingAndSubDirsBefore">True : Drop existing and sub directories before</param>
         /// <returns>True, or False in case of an error</returns>
-        public static bool CreateDirectory(string sDirectoryPath, bool sDropExistingAndSubDirsBefore)
+        public static bool CreateDirectory(string sDirectoryPath, bool sDropExistingAndSubDirsBefore = false)
         {
             try
             {

@@ -152,7 +152,7 @@ namespace Selneto.Framework.Common
                 {
                     // GetObject only builds a proxy; a missing listener surfaces on the next call
                     // as an exception, caught below.
-                    JSIIPCSharedObjectInterface sJSIIPCSharedObjectInterface = (JSIIPCSharedObjectInterface)Activator.GetObject(typeof(JSIIPCSharedObjectInterface), "IPC://" + RemoteListenerName + "/" + RemoteListenerName);
+                    JSIIPCSharedObjectInterface sJSIIPCSharedObjectInterface = (JSIIPCSharedObjectInterface)Activator.GetObject(typeof(JSIIPCSharedObjectInterface), "ipc://" + RemoteListenerName + "/" + RemoteListenerName);
                     // Enums are converted to int so both sides exchange plain values, e.g. a
                     // priority sent as its numeric value.
                     sJSIIPCSharedObjectInterface.IPCSendMessage(LocalListenerName, RemoteListenerName, MessageType, (int)(Enum.Parse(typeof(JSGItems.ELogMsgType), LogMsgType.ToString())), (int)(Enum.Parse(typeof(JSGItems.ELogPriority), LogPriority.ToString())), CallingPosition, SendtimeInTicks, Message);

@@ -6,12 +6,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Selneto.Framework.AccessManagement;
-using Selneto.Framework.Common.Resources;
-using Selneto.Framework.Connection;
-using Selneto.Framework.CtrlTIF;
-using Selneto.Framework.GUI.Commentary;
-using Selneto.Framework.GUI.SimpleMessage;
 using Microsoft.Win32;
 
 namespace Selneto.Framework.Common
@@ -179,6 +173,10 @@ namespace Selneto.Framework.Common
             JSWorkerThread aaJSWorkerThread = null;
             try
             {
+                // Only the installation manager program starts up here, so only it listens
+                // under the installation manager's IPC name.
+                CreateIPCListener(JSGItems.PJSGItems.PA0400IPCListenerName);
+
                 // The first two slots hold placeholders and the startup arguments follow from
                 // index 2, so the worker can read them by position. Keep this order in line with
                 // DoStartupWork.

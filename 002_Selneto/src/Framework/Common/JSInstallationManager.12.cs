@@ -3,11 +3,6 @@ using System.Collections;
 using System.Threading;
 
 using Selneto.Framework.Common;
-using Selneto.Framework.XFer;
-
-using JSGItems;
-
-using JSGLibrary;
 
 using Microsoft.Win32;
 
@@ -195,6 +190,7 @@ namespace Selneto.Framework.Common
     /// </summary>
     public enum EUpdateCheckItems
     {
+      All                                           = -1,
       InternetAvailable                             = 0,
       FileTransferError                             = 1,
       UsingServer1                                  = 2,

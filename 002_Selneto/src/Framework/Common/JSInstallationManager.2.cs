@@ -150,7 +150,7 @@ namespace Selneto.Framework.Common
 
                 if (lMessageType.ToUpperInvariant().Equals(JSGItems.EIPCMsgType.Command.ToString().ToUpperInvariant()))
                 {
-                    if (CCommandMessageReceived != null) CCommandMessageReceived(lMessage);
+                    if (EvIPCCommandMessage != null) EvIPCCommandMessage(lMessage);
                     return;
                 }
 
@@ -211,7 +211,7 @@ namespace Selneto.Framework.Common
                     string lGuidOfInternalStandardGITs = JSGItems.GiveStringElement(lMessage, JSGItems.CParameterSeperator, 9);
                     bool showDialogInFirstPackage = (bool)JSGItems.StringToBool(JSGItems.GiveStringElement(lMessage, JSGItems.CParameterSeperator, 10).ToUpperInvariant());
 
-                    IsUpdateAvailable(lForceManualUpdate, lPortalPackageReleaseVersion, true, lInstallSelectedOrUnknownSelected, "", lGuidOfInternalStandardGITs, lUsePeerToPeerByClient1, lUsePeerToPeerByClient2, showDialogInFirstPackage, lMessage, lSenderThreadIdentification, EA0400Action.CheckForInternetUpdate.ToString(), JSGItems.EWhichUpdateSource.Unknown);
+                    IsUpdateAvailable(false, lPortalPackageReleaseVersion, true, true, "", "", true, true, false, lMessageAction, lSenderThreadIdentification, EA0400Action.CheckForInternetUpdate.ToString(), JSGItems.EWhichUpdateSource.Unknown);
                     lJSIPCMessageDetails.SendIPCResponse(JSGItems.EIPCMsgType.Response, EA0400IPCResponseMessage.InternetUpdateAvailability, lCurrentTimeStampAsStr + JSGItems.CParameterSeperator + _InternalUpdateStatus + JSGItems.CParameterSeperator, "", true);
 
                     _CurrentlyHandledIPCMessage = "";
@@ -284,13 +284,13 @@ namespace Selneto.Framework.Common
                             PClient1SizeOfFilesAlreadyTransfered = PClient1SizeOfFilesAlreadyTransferedBeforeCurrentFile + lTmpCopyFileSize;
                             PClient1SizeOfFilesAlreadyTransferedBeforeCurrentFile = PClient1SizeOfFilesAlreadyTransfered;
 
-                            if (_Client1FireOneFileTransferFinishedEvent && CClient1FileTransferFinished != null)
+                            if (_Client1FireOneFileTransferFinishedEvent && EvTransferOfOneFileFinishedClient1 != null)
                             {
-                                CClient1FileTransferFinished(Path.GetFileName(_Client1SourcePath), PClient1TransferProgressInPercent, _Client1UserToken);
+                                EvTransferOfOneFileFinishedClient1(Path.GetFileName(_Client1SourcePath), PClient1TransferProgressInPercent, _Client1UserToken);
                             }
-                            if (PClient1CountOfFilesAlreadyTransfered == PClient1CountOfFilesToBeTransfered && _Client1FireAllFilesTransferedEvent && CClient1AllFilesTransfered != null)
+                            if (PClient1CountOfFilesAlreadyTransfered == PClient1CountOfFilesToBeTransfered && _Client1FireAllFilesTransferedEvent && EvTransferOfAllFilesFinishedClient1 != null)
                             {
-                                CClient1AllFilesTransfered();
+                                EvTransferOfAllFilesFinishedClient1();
                             }
                         }
                         else if (PCurrentlyInstalling)
@@ -299,16 +299,16 @@ namespace Selneto.Framework.Common
                             PSizeOfFilesInDestination += lTmpCopyFileSize;
                             if (_Client1FireOneFileInstalledEvent)
                             {
-                                if (CFileInstalled != null)
+                                if (EvInstallationOfOneFileFinished != null)
                                 {
-                                    CFileInstalled(Path.GetFileName(_Client1SourcePath), PInstallationProgressInPercent);
+                                    EvInstallationOfOneFileFinished(Path.GetFileName(_Client1SourcePath), PInstallationProgressInPercent);
                                 }
                             }
                             if (PCountOfFilesInDestination == PCountOfAllFiles && _Client1FireAllFilesInstalledEvent)
                             {
-                                if (CAllFilesInstalled != null)
+                                if (EvInstallationProgressChanged != null)
                                 {
-                                    CAllFilesInstalled(100);
+                                    EvInstallationProgressChanged(100);
                                 }
                             }
                         }
@@ -340,13 +340,13 @@ namespace Selneto.Framework.Common
                             PClient2SizeOfFilesAlreadyTransfered = PClient2SizeOfFilesAlreadyTransferedBeforeCurrentFile + lTmpCopyFileFileSize;
                             PClient2SizeOfFilesAlreadyTransferedBeforeCurrentFile = PClient2SizeOfFilesAlreadyTransfered;
 
-                            if (_Client2FireOneFileTransferFinishedEvent && CClient2FileTransferFinished != null)
+                            if (_Client2FireOneFileTransferFinishedEvent && EvTransferOfOneFileFinishedClient2 != null)
                             {
-                                CClient2FileTransferFinished(Path.GetFileName(_Client2SourcePath), PClient2TransferProgressInPercent, _Client2UserToken);
+                                EvTransferOfOneFileFinishedClient2(Path.GetFileName(_Client2SourcePath), PClient2TransferProgressInPercent, _Client2UserToken);
                             }
-                            if (PClient2CountOfFilesAlreadyTransfered == PClient2CountOfFilesToBeTransfered && _Client2FireAllFilesTransferedEvent && CClient2AllFilesTransfered != null)
+                            if (PClient2CountOfFilesAlreadyTransfered == PClient2CountOfFilesToBeTransfered && _Client2FireAllFilesTransferedEvent && EvTransferOfAllFilesFinishedClient2 != null)
                             {
-                                CClient2AllFilesTransfered();
+                                EvTransferOfAllFilesFinishedClient2();
                             }
                         }
                         else if (PCurrentlyInstalling)
@@ -355,16 +355,16 @@ namespace Selneto.Framework.Common
                             PSizeOfFilesInDestination += lTmpCopyFileFileSize;
                             if (_Client2FireOneFileInstalledEvent)
                             {
-                                if (CFileInstalled != null)
+                                if (EvInstallationOfOneFileFinished != null)
                                 {
-                                    CFileInstalled(Path.GetFileName(_Client2SourcePath), PInstallationProgressInPercent);
+                                    EvInstallationOfOneFileFinished(Path.GetFileName(_Client2SourcePath), PInstallationProgressInPercent);
                                 }
                             }
                             if (PCountOfFilesInDestination == PCountOfAllFiles && _Client2FireAllFilesInstalledEvent)
                             {
-                                if (CAllFilesInstalled != null)
+                                if (EvInstallationProgressChanged != null)
                                 {
-                                    CAllFilesInstalled(100);
+                                    EvInstallationProgressChanged(100);
                                 }
                             }
                         }
@@ -406,10 +406,10 @@ namespace Selneto.Framework.Common
                         PClient1SizeOfFilesAlreadyTransfered = PClient1SizeOfFilesAlreadyTransferedBeforeCurrentFile + e.BytesReceived;
                         if (new TimeSpan(System.DateTime.Now.Ticks - _TimeStampOfLastSendIPCStatusMessage.Ticks).TotalMilliseconds > PReportProgressMinimumIntervalInMilliSecs)
                         {
-                            if (_Client1FireProgressEvents && CClient1FileTransferProgress != null)
+                            if (_Client1FireProgressEvents && EvTransferProgressChangedClient1 != null)
                             {
                                 _TimeStampOfLastSendIPCStatusMessage = System.DateTime.Now;
-                                CClient1FileTransferProgress(Path.GetFileName(_Client1SourcePath), PClient1TransferProgressInPercent, _Client1UserToken);
+                                EvTransferProgressChangedClient1(Path.GetFileName(_Client1SourcePath), PClient1TransferProgressInPercent, _Client1UserToken);
                             }
                         }
                     }
@@ -425,10 +425,10 @@ namespace Selneto.Framework.Common
                         PClient2SizeOfFilesAlreadyTransfered = PClient2SizeOfFilesAlreadyTransferedBeforeCurrentFile + e.BytesReceived;
                         if (new TimeSpan(System.DateTime.Now.Ticks - _TimeStampOfLastSendIPCStatusMessage.Ticks).TotalMilliseconds > PReportProgressMinimumIntervalInMilliSecs)
                         {
-                            if (_Client2FireProgressEvents && CClient2FileTransferProgress != null)
+                            if (_Client2FireProgressEvents && EvTransferProgressChangedClient2 != null)
                             {
                                 _TimeStampOfLastSendIPCStatusMessage = System.DateTime.Now;
-                                CClient2FileTransferProgress(Path.GetFileName(_Client2SourcePath), PClient2TransferProgressInPercent, _Client2UserToken);
+                                EvTransferProgressChangedClient2(Path.GetFileName(_Client2SourcePath), PClient2TransferProgressInPercent, _Client2UserToken);
                             }
                         }
                     }
@@ -520,9 +520,9 @@ namespace Selneto.Framework.Common
 
             try
             {
-                if (CTerminateApplication != null)
+                if (EvRequestApplicationShutdown != null)
                 {
-                    CTerminateApplication(0);
+                    EvRequestApplicationShutdown(0);
                 }
                 else
                 {
@@ -542,7 +542,7 @@ namespace Selneto.Framework.Common
         }
 
         // ############################################################################################
-        public static void _Log(JSGItems.ELogMsgType sLogMsgType, JSGItems.ELogPriority sLogPriority, string sMethodname, string sMessage)
+        public static void _Log(JSGItems.ELogMsgType sLogMsgType, JSGItems.ELogPriority sLogPriority, string sMethodname, string sMessage = "")
         {
             try
             {

@@ -535,8 +535,8 @@ namespace Selneto.Framework.Common
                                                 if (sUseInternet)
                                                 {
                                                     JSGItems.LogImportantStatusMessage(JSGItems.Translate("SM0159"));
-                                                    if (PDownloadSwitchEvent != null)
-                                                        PDownloadSwitchEvent(true);
+                                                    if (EvSetProgressbarVisibilty != null)
+                                                        EvSetProgressbarVisibilty(true);
                                                 }
 
                                                 if (LCurrentInstallationManagerCopyLocation.TrimEnd('\\').Equals(JSGItems.PUserTempPath.ToUpperInvariant()))
@@ -581,8 +581,8 @@ namespace Selneto.Framework.Common
                                                 if (sUseInternet)
                                                 {
                                                     JSGItems.LogImportantStatusMessage(JSGItems.Translate("SM0160"));
-                                                    if (PDownloadSwitchEvent != null)
-                                                        PDownloadSwitchEvent(false);
+                                                    if (EvSetProgressbarVisibilty != null)
+                                                        EvSetProgressbarVisibilty(false);
                                                 }
 
                                                 try

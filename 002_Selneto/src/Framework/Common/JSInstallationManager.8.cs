@@ -15,7 +15,6 @@ using System.Management;
 using Microsoft.Win32;
 
 using Selneto.Applications.CompanySpecificItems;
-using Selneto.Framework.IO;
 using Selneto.Framework.WPF;
 using Selneto.Framework.Common;
 
@@ -135,7 +134,7 @@ namespace Selneto.Framework.Common
                 // length check below then treats that as a failure.
                 if (ReadManifestFile(Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, JSGItems.PJSGItems.PJSUpdateFileNameOfManifest)) == true)
                 {
-                    lLibraryVersionStringValue = JSGItems.VersionToString(PAvailableInternetUpdateVersion, 2);
+                    lLibraryVersionStringValue = JSGItems.VersionToString(PAvailableUpdateVersion, 2);
                 }
 
                 if (lLibraryVersionStringValue.Length != 11)

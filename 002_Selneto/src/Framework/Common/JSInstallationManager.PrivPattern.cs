@@ -20,13 +20,13 @@ namespace Selneto.Framework.Common
 
       // Ignore invalid calls
       if ((sParameters==null) ||  (((ArrayList)sParameters).Count!=8)) return;
-      bool sNeedsAdministratorPrivilige = (bool)((ArrayList)sParameters) [7];
+      bool sIgnoreRegistryPermissions = (bool)((ArrayList)sParameters) [7];
       JSWorkerThread sJSWorkerThread = (JSWorkerThread)((ArrayList)sParameters) [0];
 		  PCurrentlyInstalledVersion = new Version (0,0,0,0);
 		  ThreadedGenericDialog _TGD = new ThreadedGenericDialog (JSWPFGItems.PMainWindow);
 		  JSGItems.Sleep (500, 20, false);
 		  JSGItems.EVerboseType sVerbose = (JSGItems.EVerboseType) ((ArrayList)sParameters) [2];
-		  bool sDownloadAllFiles = (bool) ((ArrayList)sParameters) [3];
+		  bool sDisplayDownloadMessages = (bool) ((ArrayList)sParameters) [3];
 		  string sA0400Action = (string) ((ArrayList)sParameters) [4];
 		  JSGItems.EWhichUpdateSource sWhichUpdateSource = (JSGItems.EWhichUpdateSource)((ArrayList)sParameters) [5];
 		  string sFileNameOfThirdPartyFileToBeInstalled = (string) ((ArrayList)sParameters) [6];
@@ -535,19 +535,19 @@ namespace Selneto.Framework.Common
 						    string sUpdateSubDirectory = "";
 	      		    if (sWhichUpdateSource.Equals (JSGItems.EWhichUpdateSource.Server1) || sWhichUpdateSource.Equals (JSGItems.EWhichUpdateSource.Server1WithPrefix)) {
                   sUpdateSubDirectory = JSGItems.PJSGItems.PJSUpdateBaseURLServer1.Substring (JSGItems.PJSGItems.PJSUpdateBaseURLServer1.IndexOf ('/', 7), JSGItems.PJSGItems.PJSUpdateBaseURLServer1.Length - JSGItems.PJSGItems.PJSUpdateBaseURLServer1.IndexOf ('/', 7)).Trim(new char[] {'/'}) + @"/" + JSGItems.VersionToString (PAvailableInternetUpdateVersion, 2).Replace ('.','_');
-                } else {
+                } else if (!JSGItems.PJSGItems.PJSUpdateBaseURLServer2.Equals ("")) {
                   sUpdateSubDirectory = JSGItems.PJSGItems.PJSUpdateBaseURLServer2.Substring (JSGItems.PJSGItems.PJSUpdateBaseURLServer2.IndexOf ('/', 7), JSGItems.PJSGItems.PJSUpdateBaseURLServer2.Length - JSGItems.PJSGItems.PJSUpdateBaseURLServer2.IndexOf ('/', 7)).Trim(new char[] {'/'}) + @"/" + JSGItems.VersionToString (PAvailableInternetUpdateVersion, 2).Replace ('.','_');
                 }
 		    		    if (PSizeOfFilesNotAvailable > 0) {
-		    		      _DShowProgressBarForDownload (true);
+		    		      if (EvSetProgressbarVisibilty != null) EvSetProgressbarVisibilty (true);
 		    		    }
 		    			  JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0173"));
                 if (StartTransferingFilesToUpdatesDirectory (Path.Combine (JSGItems.PUserTempPath, JSGItems.PJSGItems.PJSUpdateFileNameOfManifest), JSGItems.PJSGItems.PAppDirPath, JSGItems.PJSGItems.PAppDataDirectory, PCurrentlyInstalledVersion, true, (sWhichUpdateSource.Equals (JSGItems.EWhichUpdateSource.Server1) || sWhichUpdateSource.Equals (JSGItems.EWhichUpdateSource.Server1WithPrefix)), "", "", "", JSGItems.VersionToString (PAvailableInternetUpdateVersion, 2).Replace ('.','_'))) {
-		    	        _DShowProgressBarForDownload (false);
+		    	        if (EvSetProgressbarVisibilty != null) EvSetProgressbarVisibilty (false);
 		    			    JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0198"));
     					    JSGItems.Sleep (2000, 50, true);
     					    JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0199"));
-					        if (!InstallUpdate (true, false, sNeedsAdministratorPrivilige, PCurrentlyInstalledVersion)) {
+					        if (!InstallUpdate (true, false, sIgnoreRegistryPermissions, PCurrentlyInstalledVersion)) {
     					      JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0201"));
     					      JSGItems.Sleep (2000, 50, true);
 		              } else {
@@ -560,7 +560,7 @@ namespace Selneto.Framework.Common
 					          }
                   }
 		    		    } else {
-		    			    _DShowProgressBarForDownload (false);
+		    			    if (EvSetProgressbarVisibilty != null) EvSetProgressbarVisibilty (false);
 		    			    JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0202"));
 		    		      if ((sVerbose==JSGItems.EVerboseType.AllMessages) || (sVerbose==JSGItems.EVerboseType.OnlyConfirmationAndWarningAndErrorMessages) || (sVerbose==JSGItems.EVerboseType.OnlyErrorMessages)) {
 			    				  GenericDialog.ShowModalDialog (JSGItems.Translate("SM0202"), GenericDialog.ESymbolImage.Error, JSGItems.EMessageButton.OK, null, JSGItems.EDialogResult.OK, 0);

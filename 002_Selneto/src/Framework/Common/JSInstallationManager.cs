@@ -10,31 +10,6 @@ namespace Selneto.Framework.Common
 	public partial class JSInstallationManager
 	{
 
-		#region DELEGATES
-		/// <summary>
-		/// Receives an integer percentage, as computed by the progress getters below.
-		/// </summary>
-		public delegate void DTransferProgressChanged(int pProgressInPercent);
-
-		/// <summary>
-		/// pActualFile is the current file's position and pCountOfAllFiles the total for the
-		/// transfer.
-		/// </summary>
-		public delegate void DTransferOfOneFileFinished(int pActualFile, int pCountOfAllFiles);
-
-		public delegate void DTransferOfAllFilesFinished();
-
-		public delegate void DFileTransferError(string pFileName, string pErrorMessage);
-
-
-		public delegate void DInstallationProgressChanged(int pProgressInPercent);
-
-		public delegate void DInstallationOfOneFileFinished(int pActualFile, int pCountOfAllFiles);
-
-		public delegate void DFileInstallationError(string pFileName, string pErrorMessage);
-		#endregion
-
-
 		#region properties
 
 		public string PDVDSetupRootPath

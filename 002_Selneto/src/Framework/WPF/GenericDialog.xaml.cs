@@ -850,7 +850,7 @@ namespace Selneto.Framework.WPF {
             } catch (Exception) { return EDialogResult.Error; }
         }
 
-        public static EDialogResult ShowModalDialog(string Message, ESymbolImage ImageType, EMessageButton MessageButton, Window OwnerWindow, EDialogResult sDefaultButton, Double Column1MaxWidth=0) {
+        public static EDialogResult ShowModalDialog(string Message, ESymbolImage ImageType, EMessageButton MessageButton, Window OwnerWindow = null, EDialogResult sDefaultButton = EDialogResult.OK, Double Column1MaxWidth=0) {
             try {
                 SIDStringArrayEntry[] SelectableItems = null;
                 GenericDialog MyDialog = null; try { MyDialog = new GenericDialog(OwnerWindow); } catch { MyDialog = new GenericDialog(null); }

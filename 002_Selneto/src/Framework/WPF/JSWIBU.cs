@@ -1092,7 +1092,7 @@ namespace Selneto.Framework.WPF
         }
 
         public bool CheckOrInstallLicense(bool sIsInternetAvailable, UInt32 sLicPC, String sLicFileNameGeneralDefault, String sLicFileNameGeneralEmergency01, String sLicFileNameGeneralEmergency02,
-            Boolean sQuiet)
+            Boolean sQuiet = false)
         {
             _Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "CheckOrInstallLicense", "");
             try
@@ -2003,9 +2003,9 @@ namespace Selneto.Framework.WPF
         }
 
         public static JSCMProductItem GetActiveLicense(bool sQuiet, JSWIBU sJSWIBU, JSWIBU.EStickSearchOrder sEStickSearchOrder, bool sRetrieveCMSticks,
-            bool sRetrieveCMAct, uint sOnlyWhichHasProductCode1, uint? sOnlyWhichHasProductCode2, uint? sOnlyWhichHasProductCode3,
-            bool sUpdateCertifiedTime, bool sInternetCheckRequired
-            , UInt32 sMinimumNumberOfFreeLicenses
+            bool sRetrieveCMAct, uint sOnlyWhichHasProductCode1, uint? sOnlyWhichHasProductCode2 = null, uint? sOnlyWhichHasProductCode3 = null,
+            bool sUpdateCertifiedTime = false, bool sInternetCheckRequired = false
+            , UInt32 sMinimumNumberOfFreeLicenses = 1
             )
         {
             JSCMProductItem lJSCMProductItem = null;

@@ -369,6 +369,10 @@ namespace Selneto.Framework.WPF
 
                 // Set delegates so that JSIPC will work from here !
                 JSGItems.PShowErrorMessageBoxDelegate = new JSGItems.DShowErrorMessageBox(ShowErrorMessage);
+
+                // Texts of the language JSGItems.ProjectInitialization has just set, from the
+                // embedded general translation file (English is the fallback)
+                ReadTranslations("", CExecutingAssembly, PRootPathForEmbeddedResources + JSGItems.PNameOfGeneralTranslationFile, JSGItems.PJSGItems.PCurrentLanguage);
                 return true;
             }
             catch (System.Exception ex)
@@ -432,7 +436,7 @@ namespace Selneto.Framework.WPF
         /// Thread.Sleep(0) runs forever because the counter never grows. A negative SubInterval
         /// makes Thread.Sleep throw, and the catch then pumps once.
         /// </summary>
-        public static void Sleep(int MilliSeconds, int SubInterval, bool WithDoEvents, bool AsynchronEvents)
+        public static void Sleep(int MilliSeconds, int SubInterval, bool WithDoEvents = true, bool AsynchronEvents = false)
         {
             try
             {

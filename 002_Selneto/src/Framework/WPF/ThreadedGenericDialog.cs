@@ -342,7 +342,7 @@ namespace Selneto.Framework.WPF
         /// Shows or updates the non-modal dialog on its own thread. The owner window is disabled
         /// first when sDisableOwnerWindow is true.
         /// </summary>
-        public void ShowNonModalDialog(string Message, GenericDialog.ESymbolImage ImageType, JSGItems.EMessageButton MessageButton, Window OwnerWindow, System.Windows.HorizontalAlignment HorizontalMessageAlignment, string LogMessage, bool ShowProgressBar, bool RollingProgressBar, System.Reflection.Assembly sEmbeddedResourceAssembly, string sEmbeddedResourceImagePath, string sURIResourceImagePath, string sImageName, bool DisplayCenteredImage, bool AnimatedIcon, GenericDialog.EAnimationType AnimationType, JSGItems.EDialogResult sDefaultButton, bool sDisableOwnerWindow, string SingleCheckboxCaption)
+        public void ShowNonModalDialog(string Message, GenericDialog.ESymbolImage ImageType, JSGItems.EMessageButton MessageButton, Window OwnerWindow, System.Windows.HorizontalAlignment HorizontalMessageAlignment, string LogMessage, bool ShowProgressBar, bool RollingProgressBar, System.Reflection.Assembly sEmbeddedResourceAssembly, string sEmbeddedResourceImagePath = "", string sURIResourceImagePath = "", string sImageName = "", bool DisplayCenteredImage = false, bool AnimatedIcon = false, GenericDialog.EAnimationType AnimationType = GenericDialog.EAnimationType.None, JSGItems.EDialogResult sDefaultButton = JSGItems.EDialogResult.None, bool sDisableOwnerWindow = true, string SingleCheckboxCaption = "")
         {
             try
             {

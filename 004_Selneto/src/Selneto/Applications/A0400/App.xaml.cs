@@ -14,8 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Selneto.Framework.Common;
 using Selneto.Framework.WPF;
-using Selneto.Framework.WPF.AttachedHelperControlFiles;
-using Selneto.Framework.WPF.ContentFiles;
 
 namespace Selneto.Applications.A0400
 {
@@ -740,8 +738,9 @@ namespace Selneto.Applications.A0400
 
                         // Argument layout: 0 = visible ("FALSE" hides the window), 1 = window
                         // state, 2 = action, 3 = PID of the previous manager, 4 = update source as
-                        // an integer, 7 = instance identifier. Missing or unreadable arguments
-                        // keep the defaults.
+                        // an integer, 5 = IPC receiver of the status messages, 6 = subscribed
+                        // messages (read below, once the installation manager exists), 7 =
+                        // instance identifier. Missing or unreadable arguments keep the defaults.
                         if (_StartupArgs != null && _StartupArgs.Length >= 1)
                         {
                             try { if (_StartupArgs[0].ToUpperInvariant() == "FALSE") sVisible = false; }
@@ -861,6 +860,14 @@ namespace Selneto.Applications.A0400
                                     StartCloseTimer(200);
                                     return;
                                 }
+                            }
+
+                            // "DUMMY" stands for an empty argument 5 or 6.
+                            if (_StartupArgs != null && _StartupArgs.Length >= 7)
+                            {
+                                if (!_StartupArgs[5].ToUpperInvariant().Equals("DUMMY")) JSInstallationManager.PSubscriberOfStatusMessagesViaIPC.Add(_StartupArgs[5]);
+                                foreach (string sSubscribedMessage in _StartupArgs[6].Split(new string[] { JSGItems.CParameterSeperator }, StringSplitOptions.RemoveEmptyEntries))
+                                    if (!sSubscribedMessage.ToUpperInvariant().Equals("DUMMY")) JSWPFGItems.PJSWPFGItems.PJSInstallationManager.AddSubsriberOfIPCMessages(sSubscribedMessage);
                             }
 
                             if (JSGItems.PDebugmode) _Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "<" + CClassname + ".StartupTimer_Tick>", "InstallationManager Version " + JSInstallationManager.CVersionStr + " started from : " + JSGItems.PStartupDirectory + ", Visible = " + sVisible + ", WindowState = " + sWindowState + ", Action = " + sA0400Action + ", ID of old InstallationManager = " + sOtherInstallationManagerProcessID + ", WhichUpdateSource = " + sWhichUpdateSource + ", IPCReceivers = " + JSInstallationManager.PSubscriberOfStatusMessagesViaIPC.Count + ", Subscribed IPC Message = " + JSInstallationManager.PSubscribedStatusMessagesViaIPC.Count);

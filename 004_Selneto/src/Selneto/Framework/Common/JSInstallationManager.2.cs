@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Controls;
-using JSGItems = Selneto.Framework.Common.JSGlobalClassesAndItems;
 
 namespace Selneto.Framework.Common
 {

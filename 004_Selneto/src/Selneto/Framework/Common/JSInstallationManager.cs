@@ -114,7 +114,7 @@ namespace Selneto.Framework.Common
                                 // transfer, the size check, the delete and the logger copy.
                                 // Entries that resolve elsewhere are skipped so none of these
                                 // steps touch files outside it.
-                                if (!IsPathInsideDirectory(JSGItems.PJSGItems.PAppUpdatesDirPath, lUpdateItemInfo.SourceName))
+                                if (!IsRelativePathInsideDirectory(JSGItems.PJSGItems.PAppUpdatesDirPath, lUpdateItemInfo.SourceName))
                                 {
                                     _Log(JSGItems.ELogMsgType.Error, JSGItems.ELogPriority.Highest, subName, "'" + lUpdateItemInfo.SourceName + "' lies outside the updates directory and is skipped.");
                                     continue;
@@ -474,7 +474,7 @@ namespace Selneto.Framework.Common
         /// directory. An empty or null base falls back to the current directory. Any exception from
         /// path resolution counts as outside.
         /// </summary>
-        private static bool IsPathInsideDirectory(string sBaseDir, string sRelativePath)
+        private static bool IsRelativePathInsideDirectory(string sBaseDir, string sRelativePath)
         {
             try
             {

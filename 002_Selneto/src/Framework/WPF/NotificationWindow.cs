@@ -1,0 +1,41 @@
+using System.Reflection;
+
+namespace Selneto.Framework.WPF
+{
+    /// <summary>
+    /// Colours and image resource locations of the notification window, set alongside those of
+    /// GenericDialog (JSWPFGItems colour setters, PrivPItems.ProjectInitialization).
+    /// </summary>
+    public class NotificationWindow
+    {
+        #region Statics
+
+        private static System.Windows.Media.Color _PCustomForegroundBrushColor = System.Windows.Media.Color.FromRgb(0, 0, 0);
+        private static System.Windows.Media.Color _PCustomBackgroundLinearGradientBrushColor1 = System.Windows.Media.Color.FromRgb(159, 191, 231);
+        private static System.Windows.Media.Color _PCustomBackgroundLinearGradientBrushColor2 = System.Windows.Media.Color.FromRgb(101, 145, 205);
+
+        public static System.Windows.Media.Color PCustomForegroundBrushColor
+        {
+            get { return _PCustomForegroundBrushColor; }
+            set { _PCustomForegroundBrushColor = value; }
+        }
+        public static System.Windows.Media.Color PCustomBackgroundLinearGradientBrushColor1
+        {
+            get { return _PCustomBackgroundLinearGradientBrushColor1; }
+            set { _PCustomBackgroundLinearGradientBrushColor1 = value; }
+        }
+        public static System.Windows.Media.Color PCustomBackgroundLinearGradientBrushColor2
+        {
+            get { return _PCustomBackgroundLinearGradientBrushColor2; }
+            set { _PCustomBackgroundLinearGradientBrushColor2 = value; }
+        }
+
+        public static string PDefaultURIPathForImageResources = "";
+        public static string PDefaultPathForEmbeddedImageResources = "";
+        public static Assembly PDefaultAssemblyOfEmbeddedResources = Assembly.GetExecutingAssembly();
+        public static Assembly PAssemblyContainingLogo = Assembly.GetExecutingAssembly();
+        public static string PLogoImagePath = "";
+
+        #endregion
+    }
+}
