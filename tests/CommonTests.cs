@@ -115,6 +115,17 @@ namespace Selneto.Tests
             Assert.True(JSConfigManager.DeleteRegistrySubKeyTree(false, lKey, "Sub"));
             Assert.Null(Registry.LocalMachine.OpenSubKey(lKey + @"\Sub"));
         }
+
+        [Fact]
+        public void TheLauncherAcceptsAnInstanceIdentifierOnlyWithItsInstallationDirectory()
+        {
+            // A0300 asks under the main key, which carries the "-<id>" suffix, as in its OnStartup.
+            string lMainKey = @"Software\SelnetoTests\S-Drive-" + Guid.NewGuid().ToString("N");
+            JSConfigManager.PJSConfigManager = new JSConfigManager(lMainKey);
+            Assert.False(JSConfigManager.RegistryEntryExists(sUseUserRelatedFirst: false, sSubKey: "", sValueKeyName: JSGItems.CKeyInstallationDirectory, sIgnoreRegistryPermissions: true));
+            Assert.True(JSConfigManager.SetStringRegistryKey(false, lMainKey, JSGItems.CKeyInstallationDirectory, "dir"));
+            Assert.True(JSConfigManager.RegistryEntryExists(sUseUserRelatedFirst: false, sSubKey: "", sValueKeyName: JSGItems.CKeyInstallationDirectory, sIgnoreRegistryPermissions: true));
+        }
     }
 
     /// <summary>File helpers (JSFileHelper).</summary>

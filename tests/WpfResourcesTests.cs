@@ -5,8 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Text.RegularExpressions;
-using System.Xaml;
-using System.Xaml.Schema;
+using System.Windows.Markup;
 using System.Xml.Linq;
 using Selneto.Framework.Common;
 using Xunit;
@@ -55,13 +54,15 @@ namespace Selneto.Tests
                 lDocument = XDocument.Load(lStream);
             }
             XNamespace lXaml = "http://schemas.microsoft.com/winfx/2006/xaml";
-            XamlSchemaContext lContext = new XamlSchemaContext(new[] { CProgram });
+            // The XAML loader maps an xmlns to a namespace through the program's XmlnsDefinition
+            // (the assembly name differs between the programs, so "assembly=" cannot be used).
+            ILookup<string, string> lXmlns = CProgram.GetCustomAttributes(typeof(XmlnsDefinitionAttribute), false)
+                .Cast<XmlnsDefinitionAttribute>().ToLookup(a => a.XmlNamespace, a => a.ClrNamespace);
             Dictionary<string, string> lTexts = new Dictionary<string, string>();
             foreach (XElement lItem in lDocument.Root.Elements())
             {
-                // The XAML loader must resolve the element to TranslationItem in the program itself.
-                XamlType lType = lContext.GetXamlType(new XamlTypeName(lItem.Name.NamespaceName, lItem.Name.LocalName));
-                Assert.Equal(typeof(TranslationItem), lType?.UnderlyingType);
+                Assert.Equal(nameof(TranslationItem), lItem.Name.LocalName);
+                Assert.Contains(typeof(TranslationItem).Namespace, lXmlns[lItem.Name.NamespaceName]);
                 string lKey = (string)lItem.Attribute(lXaml + "Key");
                 Assert.Equal(lKey, (string)lItem.Attribute("Key"));
                 lTexts.Add(lKey, (string)lItem.Attribute("T"));

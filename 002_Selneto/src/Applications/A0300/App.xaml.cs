@@ -437,8 +437,8 @@ namespace Selneto.Applications.A0300
             try
             {
                 var tLocalWindRuntimeVersion = JSWIBU.DetermineWibuRuntimeVersion();
-                // Both versions are compared using their first three parts. A value of zero there
-                // is logged as "not installed".
+                // Both versions are compared packed with three digits per part. A value of zero
+                // there is logged as "not installed".
                 if (JSGItems.GetVersionNumber(tLocalWindRuntimeVersion.ToString(), 3) > 0)
                     _Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.High, "CheckMinimumRequirementsInstalled", "Determined WiBu Runtime version : " + tLocalWindRuntimeVersion);
                 else
@@ -457,8 +457,8 @@ namespace Selneto.Applications.A0300
                 {
                     var tJSWibu = new JSWIBU();
                     // CodeMeter is installed only when the runtime or the .NET API is below its
-                    // configured minimum. Both sides of each comparison use the same three-part
-                    // precision.
+                    // configured minimum. Both sides of each comparison use the same three digits
+                    // per part.
                     if (JSGItems.GetVersionNumber(JSWIBU.DetermineWibuRuntimeVersion().ToString(), 3) < JSGItems.GetVersionNumber(JSGItems.PJSGItems.PMinCodeMeterRuntimeVersion.ToString(), 3) ||
                         JSGItems.GetVersionNumber(JSWIBU.DetermineWibuNetApiVersion().ToString(), 3) < JSGItems.GetVersionNumber(JSGItems.PJSGItems.PMinCodeMeterNetApiVersion.ToString(), 3))
                     {
@@ -513,7 +513,9 @@ namespace Selneto.Applications.A0300
                         return false;
                     }
                 }
-                catch { }
+                // A failure inside the licence check counts as no licence: the outer catch logs it
+                // and returns false.
+                catch { throw; }
 
                 if (JSGItems.PDebugStartup)
                     MessageBox.Show(CClassname + ".CheckMinimumRequirementsInstalled(40)");
