@@ -75,7 +75,7 @@ namespace Selneto.Framework.Common
             }
             catch (Exception ex)
             {
-                JSGItems._Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Low, "<" + CClassname + ".ReadSetupValue>", ex.Message);
+                JSGItems.LogIPC(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Low, "<" + CClassname + ".ReadSetupValue>", ex.Message);
                 return null;
             }
         }

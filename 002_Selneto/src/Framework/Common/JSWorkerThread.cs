@@ -79,7 +79,7 @@ namespace Selneto.Framework.Common
             {
                 _TimedOut = true;
                 PErrorMessages.Add("Timeout after " + sTimeoutInMilliSeconds + " ms");
-                JSGItems._Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "<" + CClassname + "." + CClassname + ">", sName + " timed out");
+                JSGItems.LogIPC(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "<" + CClassname + "." + CClassname + ">", sName + " timed out");
             }
         }
 
