@@ -173,10 +173,6 @@ namespace Selneto.Framework.Common
             JSWorkerThread aaJSWorkerThread = null;
             try
             {
-                // Only the installation manager program starts up here, so only it listens
-                // under the installation manager's IPC name.
-                CreateIPCListener(JSGItems.PJSGItems.PA0400IPCListenerName);
-
                 // The first two slots hold placeholders and the startup arguments follow from
                 // index 2, so the worker can read them by position. Keep this order in line with
                 // DoStartupWork.

@@ -894,6 +894,9 @@ namespace Selneto.Applications.A0400
 
                             if (sDebugStartupDialogs) System.Windows.MessageBox.Show("<" + CClassname + ".StartupTimer_Tick(Pos 14)>");
                             sInstallerWindow.StartupTimer_Tick(sInstallerWindow, null);
+                            // While the installation manager runs, it answers IPC requests (terminate,
+                            // workload state, update check, window commands) under its listener name.
+                            JSWPFGItems.PJSWPFGItems.PJSInstallationManager.CreateIPCListener(JSGItems.PJSGItems.PA0400IPCListenerName);
                             if (sDebugStartupDialogs) System.Windows.MessageBox.Show("<" + CClassname + ".StartupTimer_Tick(Pos 15)>");
 
                             // Idle opens the window and starts nothing. Unknown and every other
