@@ -32,17 +32,10 @@ namespace Selneto.Tests
             }
         }
 
-        static string NewTempDir()
-        {
-            string lDir = Path.Combine(Path.GetTempPath(), "a9004-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lDir);
-            return lDir;
-        }
-
         [Fact]
         public void OpenPortsWritesOneNetshCommandPerPort()
         {
-            string lTemp = NewTempDir();
+            string lTemp = RegistrySandbox.NewTempDir();
             int lExitCode;
             Run(Exe("001_SelnetoApplicatiosA9004"), "MyApp Tcp 80,443", lTemp, out lExitCode);
 
@@ -61,7 +54,7 @@ namespace Selneto.Tests
         [InlineData("MyApp Tcp ,,,")]
         public void OpenPortsWritesNothingForBadArguments(string sArgs)
         {
-            string lTemp = NewTempDir();
+            string lTemp = RegistrySandbox.NewTempDir();
             int lExitCode;
             Run(Exe("001_SelnetoApplicatiosA9004"), sArgs, lTemp, out lExitCode);
             Assert.Empty(Directory.GetFiles(lTemp));
@@ -72,7 +65,7 @@ namespace Selneto.Tests
         public void VerifyCertificatePrintsAndEndsWithZero()
         {
             int lExitCode;
-            string lOutput = Run(Exe("003_SelnetoApplicatiosA9004"), "", NewTempDir(), out lExitCode);
+            string lOutput = Run(Exe("003_SelnetoApplicatiosA9004"), "", RegistrySandbox.NewTempDir(), out lExitCode);
             Assert.Contains("Verifying Code Certificate...", lOutput);
             Assert.Equal(0, lExitCode);
         }

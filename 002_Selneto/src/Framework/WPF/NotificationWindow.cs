@@ -10,26 +10,9 @@ namespace Selneto.Framework.WPF
     {
         #region Statics
 
-        private static System.Windows.Media.Color _PCustomForegroundBrushColor = System.Windows.Media.Color.FromRgb(0, 0, 0);
-        private static System.Windows.Media.Color _PCustomBackgroundLinearGradientBrushColor1 = System.Windows.Media.Color.FromRgb(159, 191, 231);
-        private static System.Windows.Media.Color _PCustomBackgroundLinearGradientBrushColor2 = System.Windows.Media.Color.FromRgb(101, 145, 205);
-
-        public static System.Windows.Media.Color PCustomForegroundBrushColor
-        {
-            get { return _PCustomForegroundBrushColor; }
-            set { _PCustomForegroundBrushColor = value; }
-        }
-        public static System.Windows.Media.Color PCustomBackgroundLinearGradientBrushColor1
-        {
-            get { return _PCustomBackgroundLinearGradientBrushColor1; }
-            set { _PCustomBackgroundLinearGradientBrushColor1 = value; }
-        }
-        public static System.Windows.Media.Color PCustomBackgroundLinearGradientBrushColor2
-        {
-            get { return _PCustomBackgroundLinearGradientBrushColor2; }
-            set { _PCustomBackgroundLinearGradientBrushColor2 = value; }
-        }
-
+        public static System.Windows.Media.Color PCustomForegroundBrushColor = System.Windows.Media.Color.FromRgb(0, 0, 0);
+        public static System.Windows.Media.Color PCustomBackgroundLinearGradientBrushColor1 = System.Windows.Media.Color.FromRgb(159, 191, 231);
+        public static System.Windows.Media.Color PCustomBackgroundLinearGradientBrushColor2 = System.Windows.Media.Color.FromRgb(101, 145, 205);
         public static string PDefaultURIPathForImageResources = "";
         public static string PDefaultPathForEmbeddedImageResources = "";
         public static Assembly PDefaultAssemblyOfEmbeddedResources = Assembly.GetExecutingAssembly();
