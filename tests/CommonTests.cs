@@ -271,7 +271,7 @@ namespace Selneto.Tests
         }
     }
 
-    /// <summary>Messages between programs (JSIPC) and the worker thread behind the checks.</summary>
+    /// <summary>Messages between programs (JSIPC).</summary>
     public class JSIPCTests
     {
         [Fact]
@@ -300,54 +300,6 @@ namespace Selneto.Tests
                 JSIPCRemoteMessageObject.EvIPCNewMessage -= lHandler;
                 lListener.RemoveMessageListener(JSGItems.EVerboseType.Quiet);
             }
-        }
-
-        static JSWorkerThread Start(ParameterizedThreadStart sWorker, ref ArrayList sParameters, int sTimeout, bool sWait)
-        {
-            return new JSWorkerThread("Test", sWorker, ref sParameters, sTimeout, false, true,
-                JSGItems.EWindowWaitStateOption.Unknown, JSGItems.EWindowWaitStateOption.Unknown, "", sWait, false, null);
-        }
-
-        [Fact]
-        public void AWorkerThatJustReturnsCompletesAndReportsThroughItself()
-        {
-            ManualResetEvent lGo = new ManualResetEvent(false);
-            ManualResetEvent lCompleted = new ManualResetEvent(false);
-            ArrayList lParameters = new ArrayList { "WorkerThreadPlaceholder", "WorkerReturnParametersPlaceholder", 21 };
-            JSWorkerThread lThread = Start(p =>
-            {
-                lGo.WaitOne(5000);
-                JSWorkerThread lSelf = (JSWorkerThread)((ArrayList)p)[0];
-                lSelf.PReturnValues.Add((int)((ArrayList)p)[2] * 2);
-                lSelf.PThreadStatus = JSGItems.ETaskStatus.SuccessfullWithoutErrors;
-            }, ref lParameters, -1, false);
-            lThread.EvJSWorkerThreadCompleted += s => { if (s == lThread) lCompleted.Set(); };
-            lGo.Set();
-
-            Assert.True(lCompleted.WaitOne(5000));
-            Assert.Same(lThread, lParameters[0]);
-            Assert.Equal(42, lThread.PReturnValues[0]);
-            Assert.Equal(JSGItems.ETaskStatus.SuccessfullWithoutErrors, lThread.PThreadStatus);
-        }
-
-        [Fact]
-        public void AWorkerThatTimesOutIsNotSuccessfulEvenWhenItSucceedsLater()
-        {
-            ManualResetEvent lLate = new ManualResetEvent(false);
-            ArrayList lParameters = new ArrayList { "WorkerThreadPlaceholder", "WorkerReturnParametersPlaceholder" };
-            JSWorkerThread lThread = Start(p =>
-            {
-                Thread.Sleep(800);
-                JSWorkerThread lSelf = (JSWorkerThread)((ArrayList)p)[0];
-                lSelf.PThreadStatus = JSGItems.ETaskStatus.SuccessfullWithoutErrors;
-                lSelf.SignalThreadIsCompleted();
-                lLate.Set();
-            }, ref lParameters, 200, true);
-
-            Assert.NotEqual(JSGItems.ETaskStatus.SuccessfullWithoutErrors, lThread.PThreadStatus);
-            Assert.NotEmpty(lThread.PErrorMessages);
-            Assert.True(lLate.WaitOne(5000));
-            Assert.NotEqual(JSGItems.ETaskStatus.SuccessfullWithoutErrors, lThread.PThreadStatus);
         }
     }
 

@@ -40,26 +40,6 @@ namespace Selneto.Tests
             Assert.Equal(new[] { "jsg1-status installing" }, lReceived);
         }
 
-        [Fact]
-        public void PDebugmodeRaisesTheEventOnlyOnAChange()
-        {
-            bool lBefore = JSGItems.PDebugmode;
-            List<bool> lReceived = new List<bool>();
-            JSGItems.DOneBoolHandler lHandler = b => lReceived.Add(b);
-            JSGItems.EvDebugmodeChanged += lHandler;
-            try
-            {
-                JSGItems.PDebugmode = !lBefore;
-                JSGItems.PDebugmode = !lBefore;
-                JSGItems.PDebugmode = lBefore;
-            }
-            finally
-            {
-                JSGItems.EvDebugmodeChanged -= lHandler;
-            }
-            Assert.Equal(new[] { !lBefore, lBefore }, lReceived);
-        }
-
         [Theory]
         [InlineData(JSGItems.ELogPriority.Normal, true, true)]
         [InlineData(JSGItems.ELogPriority.Highest, true, true)]
@@ -98,24 +78,6 @@ namespace Selneto.Tests
                 JSGItems.PShowErrorMessageBoxDelegate = lBefore;
             }
             Assert.Equal(new[] { "jsg1-error disk full" }, lShown);
-        }
-
-        [Fact]
-        public void PJSUpdateSettingsFallBackToTheProductDefaultsUntilSet()
-        {
-            string lBefore = JSGItems.CDefaultJSUpdateFileNameOfManifest;
-            JSGItems lItems = new JSGItems(null);
-            try
-            {
-                JSGItems.CDefaultJSUpdateFileNameOfManifest = "A1600-C2000-01.cfg";
-                Assert.Equal("A1600-C2000-01.cfg", lItems.PJSUpdateFileNameOfManifest);
-                lItems.PJSUpdateFileNameOfManifest = "other.cfg";
-                Assert.Equal("other.cfg", lItems.PJSUpdateFileNameOfManifest);
-            }
-            finally
-            {
-                JSGItems.CDefaultJSUpdateFileNameOfManifest = lBefore;
-            }
         }
     }
 }

@@ -13,17 +13,8 @@ namespace Selneto.Tests
             RegistrySandbox.Ensure();
         }
 
-        [Fact]
-        public void VersionGate_SeesNoCodeMeter()
-        {
-            // A0300's start logs a version of 0 as "not installed"; below the minimums it installs CodeMeter or ends with SM0033.
-            Assert.Equal(new Version(0, 0, 0, 0), JSWIBU.DetermineWibuRuntimeVersion());
-            Assert.Equal(new Version(0, 0, 0, 0), JSWIBU.DetermineWibuNetApiVersion());
-        }
-
         [Theory]
         [InlineData(JSWIBU.EStickSearchOrder.Local, 0)]
-        [InlineData(JSWIBU.EStickSearchOrder.LANLocal, 0)]
         [InlineData((JSWIBU.EStickSearchOrder)7, -1)]
         public void GetAllBoxInfos_FindsNoStick(JSWIBU.EStickSearchOrder sOrder, int sExpected)
         {

@@ -377,6 +377,7 @@ namespace Selneto.Applications.A0300
                     else _Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "OnStartup", "Main application process could not be started.");
                     JSGItems.Sleep(100);
                 } // if the main application exists...
+                Current.Shutdown();
             }
             catch (Exception ex)
             {
@@ -437,8 +438,8 @@ namespace Selneto.Applications.A0300
             try
             {
                 var tLocalWindRuntimeVersion = JSWIBU.DetermineWibuRuntimeVersion();
-                // Both versions are compared packed with three digits per part. A value of zero
-                // there is logged as "not installed".
+                // Both versions are compared using their first three parts. A value of zero there
+                // is logged as "not installed".
                 if (JSGItems.GetVersionNumber(tLocalWindRuntimeVersion.ToString(), 3) > 0)
                     _Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.High, "CheckMinimumRequirementsInstalled", "Determined WiBu Runtime version : " + tLocalWindRuntimeVersion);
                 else
@@ -457,8 +458,8 @@ namespace Selneto.Applications.A0300
                 {
                     var tJSWibu = new JSWIBU();
                     // CodeMeter is installed only when the runtime or the .NET API is below its
-                    // configured minimum. Both sides of each comparison use the same three digits
-                    // per part.
+                    // configured minimum. Both sides of each comparison use the same three-part
+                    // precision.
                     if (JSGItems.GetVersionNumber(JSWIBU.DetermineWibuRuntimeVersion().ToString(), 3) < JSGItems.GetVersionNumber(JSGItems.PJSGItems.PMinCodeMeterRuntimeVersion.ToString(), 3) ||
                         JSGItems.GetVersionNumber(JSWIBU.DetermineWibuNetApiVersion().ToString(), 3) < JSGItems.GetVersionNumber(JSGItems.PJSGItems.PMinCodeMeterNetApiVersion.ToString(), 3))
                     {

@@ -302,11 +302,11 @@ namespace Selneto.Framework.Common
 
         private static string _UserTempPath = null;
         /// <summary>
-        /// The user's temp folder.
+        /// The user's temp folder, without a trailing separator.
         /// </summary>
         public static string PUserTempPath
         {
-            get { return _UserTempPath ?? Path.GetTempPath(); }
+            get { return _UserTempPath ?? Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar); }
             set { _UserTempPath = value; }
         }
 

@@ -211,7 +211,7 @@ namespace Selneto.Framework.Common
                     string lGuidOfInternalStandardGITs = JSGItems.GiveStringElement(lMessage, JSGItems.CParameterSeperator, 9);
                     bool showDialogInFirstPackage = (bool)JSGItems.StringToBool(JSGItems.GiveStringElement(lMessage, JSGItems.CParameterSeperator, 10).ToUpperInvariant());
 
-                    IsUpdateAvailable(false, lPortalPackageReleaseVersion, true, true, "", "", true, true, false, lMessageAction, lSenderThreadIdentification, EA0400Action.CheckForInternetUpdate.ToString(), JSGItems.EWhichUpdateSource.Unknown);
+                    IsUpdateAvailable(lForceManualUpdate, lPortalPackageReleaseVersion, true, lInstallSelectedOrUnknownSelected, "", lGuidOfInternalStandardGITs, lUsePeerToPeerByClient1, lUsePeerToPeerByClient2, showDialogInFirstPackage, lMessage, lSenderThreadIdentification, EA0400Action.CheckForInternetUpdate.ToString(), JSGItems.EWhichUpdateSource.Unknown);
                     lJSIPCMessageDetails.SendIPCResponse(JSGItems.EIPCMsgType.Response, EA0400IPCResponseMessage.InternetUpdateAvailability, lCurrentTimeStampAsStr + JSGItems.CParameterSeperator + _InternalUpdateStatus + JSGItems.CParameterSeperator, "", true);
 
                     _CurrentlyHandledIPCMessage = "";

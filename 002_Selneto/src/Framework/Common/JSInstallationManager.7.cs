@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Media.Animation;
+using Selneto.BaseFramework.Common.Win32;
 
 namespace Selneto.Framework.Common
 {

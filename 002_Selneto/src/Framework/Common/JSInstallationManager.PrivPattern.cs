@@ -20,13 +20,13 @@ namespace Selneto.Framework.Common
 
       // Ignore invalid calls
       if ((sParameters==null) ||  (((ArrayList)sParameters).Count!=8)) return;
-      bool sIgnoreRegistryPermissions = (bool)((ArrayList)sParameters) [7];
+      bool sNeedsAdministratorPrivilige = (bool)((ArrayList)sParameters) [7];
       JSWorkerThread sJSWorkerThread = (JSWorkerThread)((ArrayList)sParameters) [0];
 		  PCurrentlyInstalledVersion = new Version (0,0,0,0);
 		  ThreadedGenericDialog _TGD = new ThreadedGenericDialog (JSWPFGItems.PMainWindow);
 		  JSGItems.Sleep (500, 20, false);
 		  JSGItems.EVerboseType sVerbose = (JSGItems.EVerboseType) ((ArrayList)sParameters) [2];
-		  bool sDisplayDownloadMessages = (bool) ((ArrayList)sParameters) [3];
+		  bool sDownloadAllFiles = (bool) ((ArrayList)sParameters) [3];
 		  string sA0400Action = (string) ((ArrayList)sParameters) [4];
 		  JSGItems.EWhichUpdateSource sWhichUpdateSource = (JSGItems.EWhichUpdateSource)((ArrayList)sParameters) [5];
 		  string sFileNameOfThirdPartyFileToBeInstalled = (string) ((ArrayList)sParameters) [6];
@@ -547,7 +547,7 @@ namespace Selneto.Framework.Common
 		    			    JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0198"));
     					    JSGItems.Sleep (2000, 50, true);
     					    JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0199"));
-					        if (!InstallUpdate (true, false, sIgnoreRegistryPermissions, PCurrentlyInstalledVersion)) {
+					        if (!InstallUpdate (true, false, sNeedsAdministratorPrivilige, PCurrentlyInstalledVersion)) {
     					      JSGItems.LogImportantStatusMessage (JSGItems.Translate("SM0201"));
     					      JSGItems.Sleep (2000, 50, true);
 		              } else {

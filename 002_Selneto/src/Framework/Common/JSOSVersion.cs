@@ -41,15 +41,12 @@ namespace Selneto.Framework.Common
     /// </summary>
     public class OSVersionInfo
     {
-        public static readonly OSVersionInfo WinXP = new OSVersionInfo(OSVersion.WinXP);
-        public static readonly OSVersionInfo Vista = new OSVersionInfo(OSVersion.Vista);
+        public static readonly OSVersionInfo WinXP = new OSVersionInfo();
+        public static readonly OSVersionInfo Vista = new OSVersionInfo();
 
-        private OSVersionInfo(OSVersion sVersion)
+        private OSVersionInfo()
         {
-            Version = sVersion;
         }
-
-        public OSVersion Version { get; private set; }
 
         public static OSVersionInfo GetOSVersionInfo(OSVersion sVersion)
         {
@@ -57,7 +54,7 @@ namespace Selneto.Framework.Common
                 return WinXP;
             if (sVersion == OSVersion.Vista)
                 return Vista;
-            return new OSVersionInfo(sVersion);
+            return new OSVersionInfo();
         }
     }
 }

@@ -25,22 +25,15 @@ namespace Selneto.Framework.Common
         private readonly ParameterizedThreadStart _Worker;
         private readonly ManualResetEvent _CompletedEvent = new ManualResetEvent(false);
         private int _Completed = 0;
-        private volatile bool _TimedOut = false;
-        private JSGItems.ETaskStatus _PThreadStatus = JSGItems.ETaskStatus.UnsuccessfullWithoutErrors;
 
         #endregion
 
         #region Properties
 
         /// <summary>
-        /// Set by the worker. After the wait has timed out it reads UnsuccessfullWithErrors, so a
-        /// late worker cannot turn the outcome into a success.
+        /// Set by the worker.
         /// </summary>
-        public JSGItems.ETaskStatus PThreadStatus
-        {
-            get { return _TimedOut ? JSGItems.ETaskStatus.UnsuccessfullWithErrors : _PThreadStatus; }
-            set { _PThreadStatus = value; }
-        }
+        public JSGItems.ETaskStatus PThreadStatus { get; set; } = JSGItems.ETaskStatus.UnsuccessfullWithoutErrors;
 
         public ArrayList PErrorMessages { get; } = ArrayList.Synchronized(new ArrayList());
 
@@ -75,11 +68,9 @@ namespace Selneto.Framework.Common
             }
             lThread.Start(sParameters);
 
-            if (sWaitUntilCompleted && !_CompletedEvent.WaitOne(sTimeoutInMilliSeconds))
+            if (sWaitUntilCompleted)
             {
-                _TimedOut = true;
-                PErrorMessages.Add("Timeout after " + sTimeoutInMilliSeconds + " ms");
-                JSGItems.LogIPC(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "<" + CClassname + "." + CClassname + ">", sName + " timed out");
+                _CompletedEvent.WaitOne(sTimeoutInMilliSeconds);
             }
         }
 

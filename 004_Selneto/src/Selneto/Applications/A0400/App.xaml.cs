@@ -153,10 +153,6 @@ namespace Selneto.Applications.A0400
                 string sSpecializedPMessageReInstallInProgressIMOK = "", sSpecializedPMessageReInstalledIMIsClosingNow = "", sSpecializedPMessageWaitState = "",
                        sSpecializedInstallationManagerWarningTitle = "";
 
-                // The language check falls through unevenly. The German and Dutch blocks are
-                // separate ifs that stay in effect. The Danish if heads the else-if chain, so for
-                // German or Dutch its else branch runs and overwrites their texts with the English
-                // ones.
                 var sSpecializedDefaultTranslationLanguage = JSGItems.DetermineDefaultLanguage(JSGItems.ELanguage.EnglishUK);
                 if (sSpecializedDefaultTranslationLanguage.Equals(JSGItems.ELanguage.German))
                 {
@@ -165,14 +161,14 @@ namespace Selneto.Applications.A0400
                     sSpecializedPMessageWaitState = "Bitte warten...";
                     sSpecializedInstallationManagerWarningTitle = "Warnung";
                 }
-                if (sSpecializedDefaultTranslationLanguage.Equals(JSGItems.ELanguage.Dutch))
+                else if (sSpecializedDefaultTranslationLanguage.Equals(JSGItems.ELanguage.Dutch))
                 {
                     sSpecializedPMessageReInstallInProgressIMOK = "De huidige gebruiker heeft geen beheerdersrechten die nodig zijn om deze software te gebruiken.\n\nGelieve deze software opnieuw te starten met de juiste rechten.";
                     sSpecializedPMessageReInstalledIMIsClosingNow = "Your running installation will be closed when you click OK, please save changes before clicking OK !";
                     sSpecializedPMessageWaitState = "Even geduld a.u.b....";
                     sSpecializedInstallationManagerWarningTitle = "Waarschuwing";
                 }
-                if (sSpecializedDefaultTranslationLanguage.Equals(JSGItems.ELanguage.Danish))
+                else if (sSpecializedDefaultTranslationLanguage.Equals(JSGItems.ELanguage.Danish))
                 {
                     sSpecializedPMessageReInstallInProgressIMOK = "Den aktuelle bruger har ikke administrator rettigheder på computeren, som er nødvendige for at køre denne software.\n\nGenstart denne software med de relevante rettigheder.";
                     sSpecializedPMessageReInstalledIMIsClosingNow = "Installations processen vil blive lukket, når du klikker på OK. Gem ændringer før du klikker på OK !";

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Windows.Controls;
+using JSGItems = Selneto.Framework.Common.JSGlobalClassesAndItems;
 
 namespace Selneto.Framework.Common
 {
