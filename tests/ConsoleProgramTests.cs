@@ -44,8 +44,8 @@ namespace Selneto.Tests
             Assert.Single(lFiles);
             string[] lLines = File.ReadAllLines(lFiles[0]).Where(l => l.Length > 0).ToArray();
             Assert.Equal(2, lLines.Length);
-            Assert.Contains("portopening protocol = Tcp port = 80 name = MyApp80Tcp ", lLines[0]);
-            Assert.Contains("portopening protocol = Tcp port = 443 name = MyApp443Tcp ", lLines[1]);
+            Assert.Contains("firewall add rule name=\"MyApp80Tcp\" dir=in action=allow protocol=Tcp localport=80 ", lLines[0]);
+            Assert.Contains("firewall add rule name=\"MyApp443Tcp\" dir=in action=allow protocol=Tcp localport=443 ", lLines[1]);
             Assert.All(lLines, l => Assert.StartsWith("netsh ", l));
         }
 

@@ -73,15 +73,15 @@ namespace Selneto.Applicatios.A9004
                         OSVersionInfo.GetOSVersionInfo(aOSVersion.OSVersion) == OSVersionInfo.Vista)
                         szCommands[i] = "netsh firewall set portopening protocol = " +
                                         Protocol + " port = " +
-                                        localPort + " name = " + Application +
+                                        localPort + " name = \"" + Application +
                                         localPort +
-                                        Protocol + " mode = ENABLE scope = SUBNET profile = all";
+                                        Protocol + "\" mode = ENABLE scope = SUBNET profile = all";
                     else
-                        szCommands[i] = "netsh advfirewall firewall set portopening protocol = " +
-                                        Protocol + " port = " +
-                                        localPort + " name = " + Application +
+                        szCommands[i] = "netsh advfirewall firewall add rule name=\"" + Application +
                                         localPort +
-                                        Protocol + " mode = ENABLE scope = SUBNET profile = all";
+                                        Protocol + "\" dir=in action=allow protocol=" +
+                                        Protocol + " localport=" +
+                                        localPort + " remoteip=localsubnet profile=any";
                 }
 
                 if (portCount > 0)
@@ -126,7 +126,7 @@ namespace Selneto.Applicatios.A9004
                     if (OSVersionInfo.GetOSVersionInfo(aOSVersion.OSVersion) == OSVersionInfo.WinXP)
                     {
                         pStartInfo = new ProcessStartInfo("cmd");
-                        pStartInfo.Arguments = "/c " + tmpBatName;
+                        pStartInfo.Arguments = "/c \"" + tmpBatName + "\"";
                         pStartInfo.UseShellExecute = true;
                     }
                     else
