@@ -628,11 +628,11 @@ public class JSConfigManager
 				text = PJSConfigManager.PMainRegistryKey;
 			}
 			registryKey = ((!sUseUserRelatedFirst) ? Registry.LocalMachine.OpenSubKey(text) : Registry.CurrentUser.OpenSubKey(text));
-			if (registryKey.GetValueKind(sValueKeyName) == RegistryValueKind.MultiString)
+			if (registryKey != null && registryKey.GetValue(sValueKeyName) is string[])
 			{
 				array = (string[])registryKey.GetValue(sValueKeyName, array);
 			}
-			registryKey.Close();
+			registryKey?.Close();
 			if (array != null)
 			{
 				string[] array2 = array;
@@ -700,11 +700,11 @@ public class JSConfigManager
 				text = PJSConfigManager.PMainRegistryKey;
 			}
 			registryKey = ((!sUseUserRelatedFirst) ? Registry.LocalMachine.OpenSubKey(text) : Registry.CurrentUser.OpenSubKey(text));
-			if (registryKey.GetValueKind(sValueKeyName) == RegistryValueKind.MultiString)
+			if (registryKey != null && registryKey.GetValue(sValueKeyName) is string[])
 			{
 				array = (string[])registryKey.GetValue(sValueKeyName, array);
 			}
-			registryKey.Close();
+			registryKey?.Close();
 			if (array == null && sUseUserRelatedFirst)
 			{
 				registryKey = Registry.LocalMachine.OpenSubKey(text);
@@ -1016,7 +1016,10 @@ public class JSConfigManager
 					array = new string[1];
 					array[0] = sAlternativ3ValueToAddIfNotExists;
 				}
-				registryKey.SetValue(sValueKeyName, array);
+				if (array != null)
+				{
+					registryKey.SetValue(sValueKeyName, array);
+				}
 			}
 			registryKey.Close();
 			return true;
