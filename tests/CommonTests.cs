@@ -150,6 +150,19 @@ namespace Selneto.Tests
         }
 
         [Fact]
+        public void ACopyThatFailsInASubfolderReportsFalse()
+        {
+            string lSource = RegistrySandbox.NewTempDir();
+            Directory.CreateDirectory(Path.Combine(lSource, "sub"));
+            File.WriteAllBytes(Path.Combine(lSource, "sub", "b.bin"), new byte[32]);
+            string lTarget = RegistrySandbox.NewTempDir();
+            // A file where the subfolder should go makes its copy fail.
+            File.WriteAllBytes(Path.Combine(lTarget, "sub"), new byte[1]);
+
+            Assert.False(JSFileHelper.CopyDirectory(lSource, lTarget));
+        }
+
+        [Fact]
         public void FilesAreRemovedByExtensionIncludingReadOnlyOnes()
         {
             string lDir = RegistrySandbox.NewTempDir();

@@ -582,7 +582,7 @@ namespace Selneto.Framework.Common
                             i++;
                         }
                     }
-                    catch{}
+                    catch{ return false; }
                         
                     // Close Reader
                     reader.Close();
@@ -1343,7 +1343,9 @@ namespace Selneto.Framework.Common
                 {
                     // Sub directory ?
                     if (Directory.Exists(item))
-                        CopyDirectory(item, destDir + Path.GetFileName(item));
+                    {
+                        if (!CopyDirectory(item, destDir + Path.GetFileName(item))) { return false; }
+                    }
 
                     else
                     {
