@@ -99,8 +99,9 @@ namespace Selneto.Framework.Common
                     // incoming calls.
                     sServerSinkProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
-                    _LocalListenerChannel = new System.Runtime.Remoting.Channels.Ipc.IpcChannel(sChannelProperties, new System.Runtime.Remoting.Channels.BinaryClientFormatterSinkProvider(), sServerSinkProvider);
-                    System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(_LocalListenerChannel, false);
+                    System.Runtime.Remoting.Channels.Ipc.IpcChannel sListenerChannel = new System.Runtime.Remoting.Channels.Ipc.IpcChannel(sChannelProperties, new System.Runtime.Remoting.Channels.BinaryClientFormatterSinkProvider(), sServerSinkProvider);
+                    System.Runtime.Remoting.Channels.ChannelServices.RegisterChannel(sListenerChannel, false);
+                    _LocalListenerChannel = sListenerChannel;
                     System.Runtime.Remoting.RemotingConfiguration.RegisterWellKnownServiceType(typeof(JSIPCRemoteMessageObject), _LocalListenerName, System.Runtime.Remoting.WellKnownObjectMode.SingleCall);
                 }
 
