@@ -582,6 +582,11 @@ namespace Selneto.Framework.Common
                             {
                                 _Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "CheckAndInstall3rdPartyInstallationEntry", "One or more windows firewall rules needs to be defined.");
 
+                                if (sOnlyCheck)
+                                {
+                                    return false;
+                                }
+
                                 // Inform User
                                 JSGItems.LogImportantStatusMessage(JSGItems.Translate("SM0226"));
                                 JSGItems.Sleep(1000, 50, true);
@@ -622,7 +627,7 @@ namespace Selneto.Framework.Common
                                         }
                                         else
                                         {
-                                            lCommands[lCommandCnt] = @"netsh advfirewall firewall set portopening protocol = tcp port = " + currentPort + " name = " + JSGItems.PJSGItems.PInternalNameOfMainApplication + currentPort + @"TCP mode = ENABLE scope = SUBNET profile = all";
+                                            lCommands[lCommandCnt] = @"netsh advfirewall firewall add rule name=""" + JSGItems.PJSGItems.PInternalNameOfMainApplication + currentPort + @"TCP"" dir=in action=allow protocol=tcp localport=" + currentPort + @" remoteip=localsubnet profile=any";
                                         }
                                         lCommandCnt++;
                                     }
@@ -653,7 +658,7 @@ namespace Selneto.Framework.Common
                                     if (OSVersionInfo.GetOSVersionInfo(osversion.OSVersion) == OSVersionInfo.WinXP)
                                     {
                                         lProi = new ProcessStartInfo("cmd");
-                                        lProi.Arguments = @"/c " + Path.Combine(JSGItems.PJSGItems.PAppTempDirPath, "Firewall.bat");
+                                        lProi.Arguments = @"/c """ + Path.Combine(JSGItems.PJSGItems.PAppTempDirPath, "Firewall.bat") + @"""";
                                         lProi.UseShellExecute = true;
                                     }
                                     else
