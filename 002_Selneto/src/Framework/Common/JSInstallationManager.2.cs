@@ -219,7 +219,9 @@ namespace Selneto.Framework.Common
                 }
             }
             catch (Exception)
-            { }
+            {
+                _CurrentlyHandledIPCMessage = "";
+            }
         }
 
         // ############################################################################################
