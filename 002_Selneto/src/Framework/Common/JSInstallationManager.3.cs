@@ -263,7 +263,7 @@ namespace Selneto.Framework.Common
                             ret = EFileResultStatus.FileDownloadTimeOut;
                         }
 
-                        CancelBackgroundWorker(false, false);
+                        CancelBackgroundWorker(false, true);
                     }
                     else
                         ret = EFileResultStatus.FileDownloadedStarted;
@@ -468,7 +468,7 @@ namespace Selneto.Framework.Common
                                 ret = EFileResultStatus.FileCopyTimeOut;
                         }
 
-                        CancelBackgroundWorker(false, false);
+                        CancelBackgroundWorker(false, true);
                     }
                     else
                         if (sUseInternet)
