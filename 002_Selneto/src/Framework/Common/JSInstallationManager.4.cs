@@ -400,7 +400,7 @@ namespace Selneto.Framework.Common
 
                                             try
                                             {
-                                                PRequiredInstallationManagerTimeStamp = Convert.ToInt64(LDownloadControlEntries[LIdx].Substring(153, 22).Trim());
+                                                PRequiredInstallationManagerTimeStamp = Convert.ToInt64(LDownloadControlEntries[LIdx].Substring(153, Math.Min(22, LDownloadControlEntries[LIdx].Length - 153)).Trim());
                                             }
                                             catch
                                             {
@@ -539,7 +539,7 @@ namespace Selneto.Framework.Common
                                                         EvSetProgressbarVisibilty(true);
                                                 }
 
-                                                if (LCurrentInstallationManagerCopyLocation.TrimEnd('\\').Equals(JSGItems.PUserTempPath.ToUpperInvariant()))
+                                                if (LCurrentInstallationManagerCopyLocation.TrimEnd('\\').Equals(JSGItems.PUserTempPath.TrimEnd('\\').ToUpperInvariant()))
                                                 {
                                                     //When started from the users temp folder the installation manager is transfered into the bin dir
                                                     PRequiredInstallationManagerDownloadLocation = JSGItems.PJSGItems.PAppBinDirPath.ToUpperInvariant().TrimEnd('\\');
