@@ -781,6 +781,9 @@ namespace Selneto.Framework.Common
                                 _UpdateItemInfo.Message = JSGItems.GiveLanguageEntry(_xmlNode.InnerText, JSGItems.LanguageToStrAbbreviation(JSGItems.PJSGItems.PCurrentLanguage, "en", true), CLanguageSeparatorString, true);
                                 if (_UpdateItemInfo.Message.Length == 0) _UpdateItemInfo.Message = JSGItems.GiveLanguageEntry(_xmlNode.InnerText, "all", CLanguageSeparatorString, true);
 
+                                if ((_xmlNode.NextSibling != null) && (_xmlNode.NextSibling.Name.ToLowerInvariant().Equals(CManifestValidUntilPathNodeName)) && (_xmlNode.NextSibling.InnerText.Length > 0))
+                                    _UpdateItemInfo.ValidUntilVersion = JSGItems.TrimXMLNode(_xmlNode.NextSibling.InnerText).ToUpperInvariant();
+
                                 //No Valid Until version specified or current version smaller equals than valid until version
                                 if (((_UpdateItemInfo.Message.Length > 0) && (_UpdateItemInfo.ValidUntilVersion.Trim().Equals(""))) || ((JSGItems.GetVersionNumber(JSGItems.VersionToString(this.PCurrentlyInstalledVersion, 2), 2) > 0) && (JSGItems.GetVersionNumber(JSGItems.VersionToString(this.PCurrentlyInstalledVersion, 2), 2) <= JSGItems.GetVersionNumber(_UpdateItemInfo.ValidUntilVersion.Trim(), 2))))
                                 {
