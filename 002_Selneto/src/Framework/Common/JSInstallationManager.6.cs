@@ -192,8 +192,8 @@ namespace Selneto.Framework.Common
                                     mLog += "User-opt), staging(";
                                 }
                                 // Each file counted here is also counted under exactly one of: in
-                                // destination, to be installed, or neither (for instance after a
-                                // repair exception).
+                                // destination, to be installed, or neither (for instance after an
+                                // exception in the per-file checks).
                                 _PCountOfAllFiles += 1;
                                 _PSizeOfAllFiles += fileToVerify.Filesize;
                                 // Per-file staging and destination state is reset so results from
@@ -537,9 +537,10 @@ namespace Selneto.Framework.Common
                                                 else
                                                 {
                                                     mLog += "yes-different).";
-                                                    _Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "VerifyAgainstManifest", "File '" + fileToVerify.DestinationName + "' in Destination is different, Size : " + fileToVerify.Filesize.ToString() + "/" + fi.Length.ToString() + ", Timestamp : " + fileToVerify.ExpectedFileDatetime.ToLongTimeString() + "/" + fi.LastWriteTimeUtc.ToLongTimeString());
                                                     _PClient1CountOfFilesToBeInstalled += 1;
                                                     _PClient1SizeOfFilesToBeInstalled += fileToVerify.Filesize;
+                                                    bool sDestStillExists = fi != null && File.Exists(fi.FullName);
+                                                    _Log(JSGItems.ELogMsgType.Debug, JSGItems.ELogPriority.Normal, "VerifyAgainstManifest", "File '" + fileToVerify.DestinationName + "' in Destination is different, Size : " + fileToVerify.Filesize.ToString() + "/" + (sDestStillExists ? fi.Length.ToString() : "-") + ", Timestamp : " + fileToVerify.ExpectedFileDatetime.ToLongTimeString() + "/" + (sDestStillExists ? fi.LastWriteTimeUtc.ToLongTimeString() : "-"));
                                                 }
                                             }
                                         }
@@ -583,9 +584,8 @@ namespace Selneto.Framework.Common
                                                     catch
                                                     { }
                                                     // An exception from this copy skips the rest of the
-                                                    // try block, and the continue below then leaves the
-                                                    // file counted neither as installed nor as to be
-                                                    // installed.
+                                                    // try block, and the catch below then counts the
+                                                    // file as to be installed.
                                                     File.Copy(Path.Combine(fileToVerify.StagingSourceDir, fileToVerify.SourceName), JSGItems.CombinePath(mTempDestinationDir, fileToVerify.DestinationName, ""), true);
                                                     // Repair the File Attributes etc
                                                     fi = null;
@@ -620,8 +620,13 @@ namespace Selneto.Framework.Common
                                                         _PClient1SizeOfFilesToBeInstalled += fileToVerify.Filesize;
                                                     }
                                                 }
-                                                catch
-                                                { }
+                                                catch (Exception E)
+                                                {
+                                                    _Log(JSGItems.ELogMsgType.Error, JSGItems.ELogPriority.Highest, "VerifyAgainstManifest(5)", E.Message);
+                                                    mLog += "no).";
+                                                    _PClient1CountOfFilesToBeInstalled += 1;
+                                                    _PClient1SizeOfFilesToBeInstalled += fileToVerify.Filesize;
+                                                }
                                                 // After a repair attempt the code always skips the
                                                 // to-be-installed count below, whatever the outcome,
                                                 // and also skips the not-available tally.
