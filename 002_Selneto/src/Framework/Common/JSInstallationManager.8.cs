@@ -588,6 +588,8 @@ namespace Selneto.Framework.Common
                                             JSGItems.CombinePath(lActionSourceUpdate, lInfo.SourceName);
                                         lActionDestinationUpdate =
                                             JSGItems.CombinePath(lDestinationUpdate, lInfo.DestinationName);
+                                        string lBackupDestinationDir = JSGItems.CombinePath(lBackupUpdatesDirPath,
+                                            lInfo.DestinationDir.Replace(CPlaceholderDataDirectory, "").Replace(CPlaceholderInstallationDirectory, ""));
 
                                         bool lIsExtractAction = false;
                                         if ((lInfo.Type == UpdateItemInfo.EUpdateEntryType.SystemCompressedFile) ||
@@ -608,13 +610,13 @@ namespace Selneto.Framework.Common
 
                                                     try
                                                     {
-                                                        if (Directory.Exists(Path.Combine(lBackupUpdatesDirPath, lDestinationUpdate)) == false)
+                                                        if (Directory.Exists(lBackupDestinationDir) == false)
                                                         {
                                                             JSFileHelper.CreateDirectory(
-                                                                Path.Combine(lBackupUpdatesDirPath, lDestinationUpdate), false);
+                                                                lBackupDestinationDir, false);
                                                         }
                                                         JSFileHelper.CopyDirectory(Path.Combine(JSGItems.PJSGItems.PAppDirPath, lDestinationUpdate),
-                                                                                   Path.Combine(lBackupUpdatesDirPath, lDestinationUpdate));
+                                                                                   lBackupDestinationDir);
 
                                                         lInfo.DestinationExists = false;
                                                         lIsUserFile = false;
@@ -667,27 +669,24 @@ namespace Selneto.Framework.Common
                                                         if ((lReplaceUserFile == true) ||
                                                             (lExistingUpdate.Equals("BACKUP") == true))
                                                         {
-                                                            // No name ends in both .mdf and .ldf, so this block
-                                                            // never runs and lUserFileBackupDone stays false.
-                                                            if ((lInfo.DestinationName.EndsWith(".mdf") == true) &&
-                                                                (lInfo.DestinationName.EndsWith(".ldf") == true))
+                                                            // Files ending in .mdf or .ldf are never backed up and
+                                                            // converted here, so lUserFileBackupDone stays false for them.
+                                                            if ((lInfo.DestinationName.EndsWith(".mdf") == false) &&
+                                                                (lInfo.DestinationName.EndsWith(".ldf") == false))
                                                             {
                                                                 lUserFileBackupDone = true;
                                                                 try
                                                                 {
                                                                     if (
-                                                                        Directory.Exists(Path.Combine(lBackupUpdatesDirPath,
-                                                                                                      lDestinationUpdate)) ==
+                                                                        Directory.Exists(lBackupDestinationDir) ==
                                                                         false)
                                                                     {
                                                                         JSFileHelper.CreateDirectory(
-                                                                            Path.Combine(lBackupUpdatesDirPath,
-                                                                                         lDestinationUpdate), false);
+                                                                            lBackupDestinationDir, false);
                                                                     }
 
                                                                     File.Copy(lActionDestinationUpdate,
-                                                                              JSGItems.CombinePath(lBackupUpdatesDirPath,
-                                                                                                    lDestinationUpdate,
+                                                                              JSGItems.CombinePath(lBackupDestinationDir,
                                                                                                     lInfo.DestinationName), true);
                                                                     lInfo.Type = UpdateItemInfo.EUpdateEntryType.SystemFile;
                                                                     lInfo.DestinationExists = false;
@@ -712,17 +711,15 @@ namespace Selneto.Framework.Common
                                                     if ((lIsUserFile == false) && (lUserFileBackupDone == false))
                                                     {
                                                         if (
-                                                            Directory.Exists(Path.Combine(lBackupUpdatesDirPath,
-                                                                                          lDestinationUpdate)) == false)
+                                                            Directory.Exists(lBackupDestinationDir) == false)
                                                         {
                                                             JSFileHelper.CreateDirectory(
-                                                                Path.Combine(lBackupUpdatesDirPath, lDestinationUpdate),
+                                                                lBackupDestinationDir,
                                                                 false);
                                                         }
 
                                                         File.Copy(lActionDestinationUpdate,
-                                                                  JSGItems.CombinePath(lBackupUpdatesDirPath,
-                                                                                       lDestinationUpdate,
+                                                                  JSGItems.CombinePath(lBackupDestinationDir,
                                                                                        lInfo.DestinationName), true);
 
                                                         // just in case, change the attributes.
@@ -731,8 +728,7 @@ namespace Selneto.Framework.Common
                                                         {
                                                             lSetAttributesLibraryFileInfo =
                                                                 new FileInfo(
-                                                                    JSGItems.CombinePath(lBackupUpdatesDirPath,
-                                                                                          lDestinationUpdate,
+                                                                    JSGItems.CombinePath(lBackupDestinationDir,
                                                                                           lInfo.DestinationName));
                                                             // The attributes on the backup copy are reset to
                                                             // Archive. A read-only original would otherwise
