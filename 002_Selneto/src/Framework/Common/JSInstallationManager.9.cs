@@ -17,7 +17,7 @@ namespace Selneto.Framework.Common
             {
                 _Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "CheckAndInstall3rdPartyInstallations", "");
 
-                foreach (UpdateItemInfo vUpdateItemInfo in PUpdateItemInfos)
+                foreach (UpdateItemInfo vUpdateItemInfo in sUpdateItemInfos)
                 {
                     // Entries of any other type are skipped here and left to other steps.
                     if (  (vUpdateItemInfo.Type.Equals(UpdateItemInfo.EUpdateEntryType.InstallComponentUnsignedDriver)) || (vUpdateItemInfo.Type.Equals(UpdateItemInfo.EUpdateEntryType.InstallComponentSignedDriver))
@@ -28,7 +28,7 @@ namespace Selneto.Framework.Common
                         || (vUpdateItemInfo.Type.Equals(UpdateItemInfo.EUpdateEntryType.OpenWindowsFirewallTCPPort))
                         )
                     {
-                        if (false == CheckAndInstall3rdPartyInstallationEntry(vUpdateItemInfo, sCurrentApplicationVersion, false, sIgnoreRegistryPermissions))
+                        if (false == CheckAndInstall3rdPartyInstallationEntry(vUpdateItemInfo, sCurrentApplicationVersion, sOnlyCheck, sIgnoreRegistryPermissions))
                         {
                             // Entries after the failing one are not attempted, so a run can leave
                             // some installed and some not.

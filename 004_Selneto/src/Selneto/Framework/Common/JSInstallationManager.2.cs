@@ -13,9 +13,9 @@ namespace Selneto.Framework.Common
         /// <summary>
         /// Checks and installs the third-party components of the application.
         /// </summary>
-        /// <param name="sUpdateItemInfos">Array containing all installation-entries (not evaluated; the entries of PUpdateItemInfos are processed).</param>
+        /// <param name="sUpdateItemInfos">Array containing all installation-entries.</param>
         /// <param name="sCurrentApplicationVersion">Current application-version.</param>
-        /// <param name="sOnlyCheck">Not evaluated; the entries are always processed.</param>
+        /// <param name="sOnlyCheck">If true, the entries are only checked, nothing is installed.</param>
         /// <param name="sIgnoreRegistryPermissions">If true, everything will be installed.</param>
         /// <returns>true, if action and check was done successful.</returns>
         public bool CheckAndInstall3rdPartyInstallations(ArrayList sUpdateItemInfos, Version sCurrentApplicationVersion, bool sOnlyCheck, bool sIgnoreRegistryPermissions)
@@ -30,7 +30,7 @@ namespace Selneto.Framework.Common
 
                 // Entries are processed in list order, and the first entry that fails ends the
                 // loop with false, so later entries are not attempted.
-                foreach (var value in PUpdateItemInfos)
+                foreach (var value in sUpdateItemInfos)
                 {
                     // The cast throws if an element is not an UpdateItemInfo; the catch below then
                     // logs the error and the method returns false.
@@ -45,7 +45,7 @@ namespace Selneto.Framework.Common
                         (myUpdateItemInfo.Type.Equals(UpdateItemInfo.EUpdateEntryType.CreateShortcutOnDesktop)) ||
                         (myUpdateItemInfo.Type.Equals(UpdateItemInfo.EUpdateEntryType.CreateShortcutInAllUsersStartmenu)) ||
                         (myUpdateItemInfo.Type.Equals(UpdateItemInfo.EUpdateEntryType.OpenWindowsFirewallTCPPort)))
-                        if (!CheckAndInstall3rdPartyInstallationEntry(myUpdateItemInfo, sCurrentApplicationVersion, false, sIgnoreRegistryPermissions)) return false;
+                        if (!CheckAndInstall3rdPartyInstallationEntry(myUpdateItemInfo, sCurrentApplicationVersion, sOnlyCheck, sIgnoreRegistryPermissions)) return false;
 
                 }
             }
