@@ -62,7 +62,7 @@ namespace Selneto.Framework.Common
 
         // Determine the registry subkeys of the main key for the current platform and for x86
         string cRegistrySubKeyOfMainKeyForCurrentPlatform = @"Software\" + JSGItems.PJSGItems.PNameOfCompanyShort + @"\" + JSGItems.PJSGItems.PNameOfApplicationInSoftwareShort;
-        string cRegistrySubKeyOfMainKeyForx86 = @"Software\" + JSGItems.PJSGItems.PNameOfCompanyShort + @"\" + JSGItems.PJSGItems.PNameOfApplicationInSoftwareShort;
+        string cRegistrySubKeyOfMainKeyForx86 = @"Software\Wow6432Node\" + JSGItems.PJSGItems.PNameOfCompanyShort + @"\" + JSGItems.PJSGItems.PNameOfApplicationInSoftwareShort;
         if (!JSGItems.PInstanceIdentifier.Equals("")) {
           cRegistrySubKeyOfMainKeyForCurrentPlatform += "-" + JSGItems.PInstanceIdentifier;
           cRegistrySubKeyOfMainKeyForx86 += "-" + JSGItems.PInstanceIdentifier;
@@ -278,13 +278,17 @@ namespace Selneto.Framework.Common
             string sDirectoryRightStart = "";
   					try {
               sDirectoryRightStart = sInstallationDirectory;
-              sDirectoryRightStart = sInstallationDirectory.Substring (0, sInstallationDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) + JSGItems.PJSGItems.PNameOfCompanyShort.Length).TrimEnd ('\\');
+              if (sInstallationDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) >= 0) {
+                sDirectoryRightStart = sInstallationDirectory.Substring (0, sInstallationDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) + JSGItems.PJSGItems.PNameOfCompanyShort.Length).TrimEnd ('\\');
+              }
   				  } catch {
   					}
 				    JSGItems.SetDirectoryWritePermission ("", "", JSGItems.EBuiltInWindowsAccount.Everybody, sDirectoryRightStart);
   					try {
   					  sDirectoryRightStart = sDataDirectory;
-              sDirectoryRightStart = sDataDirectory.Substring (0, sDataDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) + JSGItems.PJSGItems.PNameOfCompanyShort.Length).TrimEnd ('\\');
+              if (sDataDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) >= 0) {
+                sDirectoryRightStart = sDataDirectory.Substring (0, sDataDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) + JSGItems.PJSGItems.PNameOfCompanyShort.Length).TrimEnd ('\\');
+              }
   				  } catch {
   					}
 				    JSGItems.SetDirectoryWritePermission ("", "", JSGItems.EBuiltInWindowsAccount.Everybody, sDirectoryRightStart);
@@ -556,7 +560,7 @@ namespace Selneto.Framework.Common
                       if (!JSGItems.PInstanceIdentifier.Equals ("")) {
                         sApplicationNameInSoftwareShort += "-" + JSGItems.PInstanceIdentifier;
                       }
-				              JSConfigManager.DeleteRegistrySubKeyTree (false, @"Software\" + JSGItems.PJSGItems.PNameOfCompanyShort + @"\", sApplicationNameInSoftwareShort, true);
+				              JSConfigManager.DeleteRegistrySubKeyTree (false, @"Software\Wow6432Node\" + JSGItems.PJSGItems.PNameOfCompanyShort + @"\", sApplicationNameInSoftwareShort, true);
 					          }
                   }
 		    		    } else {
