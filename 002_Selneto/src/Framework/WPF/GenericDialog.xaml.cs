@@ -1481,7 +1481,7 @@ namespace Selneto.Framework.WPF {
                 // Both values stay null when the owner and the main window were already disabled,
                 // so nothing is re-enabled afterwards and an outer modal state is left as it was.
                 Nullable<bool> ownerWindowFocusableInitially = null, ownerWindowIsEnabledInitially = null;
-                if (ShowModal) {
+                if (ShowModal || sDisableOwnerWindow) {
                     try {
                         if (OwnerWindow != null && OwnerWindow.IsEnabled) { ownerWindowFocusableInitially = OwnerWindow.Focusable; ownerWindowIsEnabledInitially = OwnerWindow.IsEnabled; }
                         else if (JSWPFGItems.PMainWindow != null && JSWPFGItems.PMainWindow.IsEnabled) { ownerWindowFocusableInitially = JSWPFGItems.PMainWindow.Focusable; ownerWindowIsEnabledInitially = JSWPFGItems.PMainWindow.IsEnabled; }
@@ -1551,6 +1551,14 @@ namespace Selneto.Framework.WPF {
                     } catch { try { if (ownerWindowFocusableInitially != null) { JSWPFGItems.PMainWindow.Focusable = (bool)ownerWindowFocusableInitially; } if (ownerWindowIsEnabledInitially != null) { JSWPFGItems.PMainWindow.IsEnabled = (bool)ownerWindowIsEnabledInitially; } } catch { } }
                 } else {
                     _Showing = true;
+                    if (ownerWindowFocusableInitially != null || ownerWindowIsEnabledInitially != null) {
+                        this.Closed += (closedSender, closedArgs) => {
+                            try {
+                                if (ownerWindowFocusableInitially != null) { OwnerWindow.Focusable = (bool)ownerWindowFocusableInitially; }
+                                if (ownerWindowIsEnabledInitially != null) { OwnerWindow.IsEnabled = (bool)ownerWindowIsEnabledInitially; }
+                            } catch { try { if (ownerWindowFocusableInitially != null) { JSWPFGItems.PMainWindow.Focusable = (bool)ownerWindowFocusableInitially; } if (ownerWindowIsEnabledInitially != null) { JSWPFGItems.PMainWindow.IsEnabled = (bool)ownerWindowIsEnabledInitially; } } catch { } }
+                        };
+                    }
                     try { this.Show(); } catch { Owner = null; this.Show(); }
                     // A non-modal Show returns before layout; for a dialog that is not driven by a
                     // ThreadedGenericDialog this pumps with JSGItems.Sleep until ActualWidth is
