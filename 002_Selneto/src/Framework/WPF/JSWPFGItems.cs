@@ -433,15 +433,15 @@ namespace Selneto.Framework.WPF
         /// This sleeps in slices of SubInterval, capped at MilliSeconds, and can pump messages
         /// after each slice. Because the loop test is &lt;=, it runs one extra slice. For example,
         /// 100 and 50 gives slices at 0, 50 and 100, for 150 ms in total. If MilliSeconds is 0,
-        /// Thread.Sleep(0) runs forever because the counter never grows. A negative SubInterval
-        /// makes Thread.Sleep throw, and the catch then pumps once.
+        /// a single Thread.Sleep(0) runs. A SubInterval of 0 uses MilliSeconds as the slice. A
+        /// negative SubInterval makes Thread.Sleep throw, and the catch then pumps once.
         /// </summary>
         public static void Sleep(int MilliSeconds, int SubInterval, bool WithDoEvents = true, bool AsynchronEvents = false)
         {
             try
             {
                 int dynSubInterval = SubInterval;
-                if (dynSubInterval > MilliSeconds)
+                if (dynSubInterval > MilliSeconds || dynSubInterval == 0)
                 {
                     dynSubInterval = MilliSeconds;
                 }
@@ -457,7 +457,7 @@ namespace Selneto.Framework.WPF
                         JSWPFGItems.DoEvents(AsynchronEvents);
                     }
 
-                    CumSubInterval += dynSubInterval;
+                    CumSubInterval += Math.Max(dynSubInterval, 1);
                 }
             }
             catch (System.Exception)
