@@ -112,7 +112,14 @@ namespace Selneto.Framework.WPF
             // Run blocks the calling thread; StopThread must be called from another thread, since
             // joining the current thread would wait on itself.
             _thread = Thread.CurrentThread;
-            ThreadFunction(); //start the thread function
+            try
+            {
+                ThreadFunction(); //start the thread function
+            }
+            finally
+            {
+                _thread = null;
+            }
         }
 
 

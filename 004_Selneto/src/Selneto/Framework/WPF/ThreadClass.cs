@@ -87,7 +87,14 @@ namespace Selneto.Framework.WPF
             // Run does not start a thread; it records the calling thread and blocks in the loop
             // until CloseEvent is set, so StopThread must be called from another thread.
             _thread = Thread.CurrentThread;
-            ThreadFunction();
+            try
+            {
+                ThreadFunction();
+            }
+            finally
+            {
+                _thread = null;
+            }
         }
 
         //
