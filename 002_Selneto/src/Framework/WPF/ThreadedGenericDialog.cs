@@ -80,7 +80,20 @@ namespace Selneto.Framework.WPF
             {
                 if (_GD != null)
                 {
-                    _GD.PSingleCheckboxChecked = value;
+                    _GD.Dispatcher.Invoke(DispatcherPriority.Normal, new TimeSpan(0, 0, 3), (ThreadStart)(() =>
+                    {
+                        try
+                        {
+                            _GD.PSingleCheckboxChecked = value;
+                        }
+                        catch (Exception ex)
+                        {
+                            if (JSGItems.PDebugmode)
+                            {
+                                System.Windows.MessageBox.Show("Error in " + CClassname + ".PSingleCheckboxChecked, Error : " + ex.Message);
+                            }
+                        }
+                    }));
                 }
             }
             get
