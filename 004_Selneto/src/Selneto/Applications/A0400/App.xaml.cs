@@ -96,7 +96,7 @@ namespace Selneto.Applications.A0400
         /// </summary>
         private void RequestApplicationShutdown(int sReturnCode)
         {
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate { try { System.Windows.Application.Current.Shutdown(sReturnCode); System.Environment.Exit(0); } catch {} }));
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate { try { System.Windows.Application.Current.Shutdown(sReturnCode); System.Environment.Exit(sReturnCode); } catch {} }));
         }
 
         /// <summary>
@@ -519,10 +519,10 @@ namespace Selneto.Applications.A0400
                         // Write access for Everybody on the shared folder, so non-elevated product
                         // processes can later write the copied data.
                         JSGItems.SetDirectoryWritePermission("", "", JSGItems.EBuiltInWindowsAccount.Everybody, Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GalraLio"));
-                        // The copy source is the folder found in the check, not the data path from
-                        // the registry. The old folders are only deleted further down, after all
-                        // three copies have succeeded.
-                        if (!JSGItems.CopyDirectory(sCheckFolderExistence, sTargetDataDirectory))
+                        // The copy source is the data path from the registry, the folder that is
+                        // deleted further down. The old folders are only deleted further down,
+                        // after all three copies have succeeded.
+                        if (!JSGItems.CopyDirectory(sSourceDataDirectory, sTargetDataDirectory))
                         {
                             System.Windows.Forms.MessageBox.Show("Existing data directory could not be copied, please contact our support team !");
                             StartCloseTimer(500);
@@ -576,9 +576,14 @@ namespace Selneto.Applications.A0400
                         if (Directory.Exists(sTargetUserDataDirectory))
                         {
                             JSGItems.SetDirectoryWritePermission("", "", JSGItems.EBuiltInWindowsAccount.Everybody, sTargetUserDataDirectory);
-                            // The result of this copy is ignored. A failed user-data copy still
-                            // leads to the old user-data folder being deleted below.
-                            JSGItems.CopyDirectory(sSourceUserDataDirectory, sTargetUserDataDirectory);
+                            // A failed user-data copy stops the run, so the old user-data folder
+                            // is not deleted below.
+                            if (Directory.Exists(sSourceUserDataDirectory) && !JSGItems.CopyDirectory(sSourceUserDataDirectory, sTargetUserDataDirectory))
+                            {
+                                System.Windows.Forms.MessageBox.Show("Existing user data directory could not be copied, please contact our support team !");
+                                StartCloseTimer(500);
+                                return;
+                            }
                         }
                         else
                         {
