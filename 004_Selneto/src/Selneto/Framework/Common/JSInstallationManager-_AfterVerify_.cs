@@ -588,11 +588,12 @@ namespace Selneto.Framework.Common
                                                 else
                                                 {
                                                     sMessage = sMessage + "yes-different).";
-                                                    _Log(JSGItems.ELogMsgType.Warning, JSGItems.ELogPriority.Normal, "VerifyAgainstManifest",
-                                                            "File '" + iwInfo.DestinationName + "' in Destination is different, Size : " + iwInfo.Filesize.ToString()
-                                                            + "/" + fDestinationInfo.Length.ToString() + ", Timestamp : " + iwInfo.ExpectedFileDatetime.ToLongTimeString() + "/" + fDestinationInfo.LastWriteTimeUtc.ToLongTimeString());
                                                     _PClient1CountOfFilesToBeInstalled += 1;
                                                     _PClient1SizeOfFilesToBeInstalled += iwInfo.Filesize;
+                                                    bool sDestStillExists = fDestinationInfo != null && File.Exists(fDestinationInfo.FullName);
+                                                    _Log(JSGItems.ELogMsgType.Warning, JSGItems.ELogPriority.Normal, "VerifyAgainstManifest",
+                                                            "File '" + iwInfo.DestinationName + "' in Destination is different, Size : " + iwInfo.Filesize.ToString()
+                                                            + "/" + (sDestStillExists ? fDestinationInfo.Length.ToString() : "-") + ", Timestamp : " + iwInfo.ExpectedFileDatetime.ToLongTimeString() + "/" + (sDestStillExists ? fDestinationInfo.LastWriteTimeUtc.ToLongTimeString() : "-"));
                                                 }
                                             }
                                         }
@@ -706,11 +707,14 @@ namespace Selneto.Framework.Common
                                                         // already true.
                                                         continue;
                                                     }
-                                                    catch
+                                                    catch (Exception ex)
                                                     {
-                                                        // When the copy throws, the item is left out of both
-                                                        // the installed and the to-be-installed counts, and
-                                                        // nothing is logged for it.
+                                                        // When the copy throws, the error is logged and the
+                                                        // item is counted as to be installed.
+                                                        _Log(JSGItems.ELogMsgType.Error, JSGItems.ELogPriority.Highest, "VerifyAgainstManifest(5)", ex.Message);
+                                                        sMessage = sMessage + "no).";
+                                                        _PClient1CountOfFilesToBeInstalled += 1;
+                                                        _PClient1SizeOfFilesToBeInstalled += iwInfo.Filesize;
                                                         continue;
                                                     }
                                                 }
