@@ -29,7 +29,7 @@ namespace Selneto.Tests
         [Fact]
         public void GetActiveLicense_GivesNone()
         {
-            // The six-argument form of JSInstallationManager.10.cs.
+            // The six-argument form of JSInstallationManager.ThirdPartyInstallationEntry.cs.
             Assert.Null(JSWIBU.GetActiveLicense(true, new JSWIBU(), JSWIBU.EStickSearchOrder.LocalLAN, true, true, JSWIBU.CLicPCJSGeneral));
         }
 

@@ -11,7 +11,7 @@ namespace Selneto.Framework.Common
     /// Global items of the framework: the root object with identity, path and update settings,
     /// logging and IPC to the logger, translation lookup, constants and the shared types.
     /// Holds no WPF type: WPF work is handed over through delegates (PShowErrorMessageBoxDelegate).
-    /// The static helpers stand in JSGItems.2.cs.
+    /// The static helpers stand in JSGItems.Helpers.cs.
     /// </summary>
     public partial class JSGItems
     {
