@@ -74,7 +74,7 @@ namespace Selneto.Framework.Common
 							_Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "StartTransferingFilesToUpdatesDirectory", "FilePathToManifest      = " + ManifestFilePath);
 							_Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "StartTransferingFilesToUpdatesDirectory", "ApplicationRootPath     = " + ApplicationRootPath);
 							_Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "StartTransferingFilesToUpdatesDirectory", "ApplicationDataRootPath = " + ApplicationDataRootPath);
-							bool StagingSourceDirIsAvailable = false;
+							bool UseInternet = false;
 							this._PClient1CountOfFilesAlreadyTransfered = 0;
 							this._PClient1SizeOfFilesAlreadyTransfered = 0L;
 							this._PClient1SizeOfFilesAlreadyTransferedBeforeCurrentFile = 0L;
@@ -101,11 +101,11 @@ namespace Selneto.Framework.Common
 											{
 												if (ItemInfo.StagingSourceDir.Equals(""))
 												{
-													StagingSourceDirIsAvailable = true;
+													UseInternet = true;
 												}
 												else
 												{
-													StagingSourceDirIsAvailable = false;
+													UseInternet = false;
 												}
 												JSInstallationManager.EFileResultStatus FileResultStatus = JSInstallationManager.EFileResultStatus.Unknown;
 												JSGItems.LogImportantStatusMessage(JSGItems.Translate("SM0173") + " (" + ItemInfo.DestinationName + ")");
@@ -115,11 +115,11 @@ namespace Selneto.Framework.Common
 												// and every later check uses that name.
 												if (ItemInfo.InstallInUpdatesFolder && ItemInfo.DestinationExists)
 												{
-													FileResultStatus = this.TransferFile(StagingSourceDirIsAvailable, sUseServer1, true, ItemInfo.StagingSourceDir, ItemInfo.DestinationName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, ItemInfo.SourceName), true, 1000, true, true, false, "dummy");
+													FileResultStatus = this.TransferFile(UseInternet, sUseServer1, true, ItemInfo.StagingSourceDir, ItemInfo.DestinationName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, ItemInfo.SourceName), true, 1000, true, true, false, "dummy");
 												}
 												else
 												{
-													FileResultStatus = this.TransferFile(StagingSourceDirIsAvailable, sUseServer1, true, ItemInfo.StagingSourceDir, ItemInfo.SourceName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, ItemInfo.SourceName), true, 1000, true, true, false, "dummy");
+													FileResultStatus = this.TransferFile(UseInternet, sUseServer1, true, ItemInfo.StagingSourceDir, ItemInfo.SourceName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, ItemInfo.SourceName), true, 1000, true, true, false, "dummy");
 												}
 												if (FileResultStatus == JSInstallationManager.EFileResultStatus.FileCopied || FileResultStatus == JSInstallationManager.EFileResultStatus.FileDownloaded)
 												{

@@ -83,7 +83,7 @@ namespace Selneto.Framework.Common
                 _Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "StartTransferingFilesToUpdatesDirectory", "ApplicationRootPath     = " + lApplicationRootPath);
                 _Log(JSGItems.ELogMsgType.Methodcall, JSGItems.ELogPriority.Normal, "StartTransferingFilesToUpdatesDirectory", "ApplicationDataRootPath = " + lApplicationDataRootPath);
 
-                bool lUseStagingDir = false;
+                bool lUseInternet = false;
 
                 // The per-run transfer counters start at zero. The totals for the updates and
                 // staging directories are only added to.
@@ -131,11 +131,11 @@ namespace Selneto.Framework.Common
                                         {
                                             if (lUpdateItemInfo.StagingSourceDir.Equals(""))
                                             {
-                                                lUseStagingDir = true;
+                                                lUseInternet = true;
                                             }
                                             else
                                             {
-                                                lUseStagingDir = false;
+                                                lUseInternet = false;
                                             }
 
                                             lFileResultStatus = EFileResultStatus.Unknown;
@@ -149,11 +149,11 @@ namespace Selneto.Framework.Common
                                             if (lUpdateItemInfo.InstallInUpdatesFolder && lUpdateItemInfo.DestinationExists)
                                             {
                                                 
-                                                lFileResultStatus = TransferFile(lUseStagingDir, sUseServer1, true, lUpdateItemInfo.StagingSourceDir, lUpdateItemInfo.DestinationName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, lUpdateItemInfo.SourceName), true, 1000, true, true, false, "dummy");
+                                                lFileResultStatus = TransferFile(lUseInternet, sUseServer1, true, lUpdateItemInfo.StagingSourceDir, lUpdateItemInfo.DestinationName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, lUpdateItemInfo.SourceName), true, 1000, true, true, false, "dummy");
                                             }
                                             else
                                             {
-                                                lFileResultStatus = TransferFile(lUseStagingDir, sUseServer1, true, lUpdateItemInfo.StagingSourceDir, lUpdateItemInfo.SourceName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, lUpdateItemInfo.SourceName), true, 1000, true, true, false, "dummy");
+                                                lFileResultStatus = TransferFile(lUseInternet, sUseServer1, true, lUpdateItemInfo.StagingSourceDir, lUpdateItemInfo.SourceName, sServerName, sDestinationRelativePath, sHTTPUsername, sHTTPPassword, Path.Combine(JSGItems.PJSGItems.PAppUpdatesDirPath, lUpdateItemInfo.SourceName), true, 1000, true, true, false, "dummy");
                                             }
 
                                             if (lFileResultStatus.Equals(EFileResultStatus.FileCopied) || lFileResultStatus.Equals(EFileResultStatus.FileDownloaded))
