@@ -231,6 +231,29 @@ namespace Selneto.Tests
             InternetConnectivity.PLastConnectionState = InternetConnectivity.EConnectionState.Unknown;
             Assert.Equal(InternetConnectivity.EConnectionState.NotConnected, Check("http://127.0.0.1:" + FreePort() + "/x.txt"));
         }
+
+        [Fact]
+        public void ATcpConnectThatDoesNotFinishEndsAtTheTimeout()
+        {
+            // A listener that never accepts: once its queue is full, further connects stay pending.
+            TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
+            lListener.Start(1);
+            int lPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
+            TcpClient[] lQueued = new TcpClient[4];
+            for (int i = 0; i < lQueued.Length; i++)
+            {
+                lQueued[i] = new TcpClient();
+                lQueued[i].BeginConnect(IPAddress.Loopback, lPort, null, null);
+            }
+            Thread.Sleep(500);
+
+            DateTime lStart = DateTime.UtcNow;
+            Assert.False(InternetConnectivity.TryTCPClientConnect("127.0.0.1", lPort, 500));
+            Assert.True(DateTime.UtcNow - lStart < TimeSpan.FromSeconds(10));
+            foreach (TcpClient lClient in lQueued)
+                lClient.Close();
+            lListener.Stop();
+        }
     }
 
     /// <summary>Network time from a UDP responder on 127.0.0.1:123 (never QueryInternetTime).</summary>

@@ -457,8 +457,10 @@ namespace Selneto.Framework.Common
           {
             if (!_WaitHandle.WaitOne(TimeSpan.FromMilliseconds(sTimeoutInMilliseconds), false))
             {
-              _TcpClient.EndConnect(_IAsyncResultConnect);
+              // Closing first ends the pending connect, so EndConnect throws at once instead of
+              // waiting for it.
               _TcpClient.Close();
+              _TcpClient.EndConnect(_IAsyncResultConnect);
               throw new SocketException();
             }
 
