@@ -51,7 +51,7 @@ namespace Selneto.Framework.Common
 				scope.Options.EnablePrivileges = true;
 				eventQuery = new WqlEventQuery();
 				// __InstanceOperationEvent covers creation, deletion and modification. The handler
-				// treats every class other than __InstanceCreationEvent as a removal.
+				// ignores modifications: the device is still attached.
 				eventQuery.EventClassName = "__InstanceOperationEvent";
 				// WMI polls for these changes every 3 seconds, so a plug or unplug can be reported
 				// up to that late.
@@ -114,9 +114,13 @@ namespace Selneto.Framework.Common
 				{
 					inserted = true;
 				}			
-				else
+				else if (mo.ClassPath.ClassName == "__InstanceDeletionEvent")
 				{
 					inserted = false;
+				}
+				else
+				{
+					return;
 				}
 
 				bool eventfired = false;
@@ -130,10 +134,9 @@ namespace Selneto.Framework.Common
 						foreach (PropertyData prop in managementBaseObject.Properties)
 						{
 							string _Value = "";
-							if (prop.Value != null)
+							if (prop.Value is String)
 							{
-								// Expects every non-null property to be a string. Any other type
-								// throws, and the catch below ends handling of this event.
+								// Only string properties are matched. Numbers and other values stay "".
 								_Value = ((String) prop.Value).ToLowerInvariant();
 							}
 							if (!_Value.Equals(""))
