@@ -163,11 +163,16 @@ namespace Selneto.Framework.Common
                                 }
 
                                 // The loop polls instead of blocking so that JSGItems.Sleep can
-                                // run in between. The installer's exit code is never read, so a
-                                // failed driver setup is still recorded as installed.
+                                // run in between. An exit code other than 0 (a failed or cancelled
+                                // setup) returns false, so the driver is not recorded as installed.
                                 while ((lSetupProcess != null) && (!lSetupProcess.HasExited))
                                 {
                                     JSGItems.Sleep(100, 50, false);
+                                }
+                                if (lSetupProcess.ExitCode != 0)
+                                {
+                                    GenericDialog.ShowModalDialog("The device driver installer did not complete.", GenericDialog.ESymbolImage.Error, JSGItems.EMessageButton.OK, JSWPFGItems.PMainWindow, JSGItems.EDialogResult.OK);
+                                    return false;
                                 }
 
                                 // Remember the installation
