@@ -371,9 +371,10 @@ public class JSConfigManager
 	}
 
 	/// <summary>
-	/// Adds an Allow FullControl rule for the well-known World SID, inherited by subkeys and
-	/// values. An empty path means the main key. Any failure, including a missing key, returns
-	/// false.
+	/// Adds an Allow rule for the well-known World SID, inherited by subkeys and values:
+	/// FullControl on the user's key, read access only on the machine-wide key, so that no user
+	/// but an administrator changes machine settings. An empty path means the main key. Any
+	/// failure, including a missing key, returns false.
 	/// </summary>
 	public bool GrantAllAccessPermissionToRegistryKey(bool sUserRelated, string sRegistryPath)
 	{
@@ -403,7 +404,7 @@ public class JSConfigManager
 				using (RegistryKey registryKey2 = Registry.LocalMachine.OpenSubKey(name, RegistryKeyPermissionCheck.ReadWriteSubTree))
 				{
 					RegistrySecurity accessControl2 = registryKey2.GetAccessControl();
-					RegistryAccessRule rule2 = new RegistryAccessRule(nTAccount.ToString(), RegistryRights.FullControl, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
+					RegistryAccessRule rule2 = new RegistryAccessRule(nTAccount.ToString(), RegistryRights.ReadKey, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow);
 					accessControl2.AddAccessRule(rule2);
 					registryKey2.SetAccessControl(accessControl2);
 					result = true;
