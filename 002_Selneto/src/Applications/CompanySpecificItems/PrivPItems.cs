@@ -1564,8 +1564,7 @@ namespace Selneto.Applications.CompanySpecificItems
 
 
                     // main dir for apprelated subdirectories has been created by JSGItems !
-                    // here at CompanyDependent-Level, its only important to make the application path public wriable
-                    // because of the possible upgrade values ! special issue for Windows 8 and Vista !!!
+                    // the application path stays writable by administrators only, as its programs run elevated
                     string sSetupDirectory = "";
                     try
                     {
@@ -1576,7 +1575,7 @@ namespace Selneto.Applications.CompanySpecificItems
                     catch
                     {
                     }
-                    JSGItems.SetDirectoryWritePermission("", "", JSGItems.EBuiltInWindowsAccount.Everybody, sSetupDirectory);
+                    JSGItems.SetDirectoryWritePermission("", "", JSGItems.EBuiltInWindowsAccount.Administrators, sSetupDirectory);
 
 
                 }

@@ -73,7 +73,7 @@ namespace Selneto.Framework.Common
 
         public enum EApplicationReturnCode { NoError = 0, InstallUpdatesAndRestart = 1 }
 
-        public enum EBuiltInWindowsAccount { Everybody }
+        public enum EBuiltInWindowsAccount { Everybody, Administrators }
 
         public enum ETaskStatus { SuccessfullWithoutErrors, UnsuccessfullWithoutErrors, UnsuccessfullWithErrors }
 

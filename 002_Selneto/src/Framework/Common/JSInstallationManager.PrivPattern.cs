@@ -283,7 +283,8 @@ namespace Selneto.Framework.Common
               }
   				  } catch {
   					}
-				    JSGItems.SetDirectoryWritePermission ("", "", JSGItems.EBuiltInWindowsAccount.Everybody, sDirectoryRightStart);
+				    // The program directory stays writable by administrators only; the data directory by everybody.
+				    JSGItems.SetDirectoryWritePermission ("", "", JSGItems.EBuiltInWindowsAccount.Administrators, sDirectoryRightStart);
   					try {
   					  sDirectoryRightStart = sDataDirectory;
               if (sDataDirectory.ToLowerInvariant().IndexOf (JSGItems.PJSGItems.PNameOfCompanyShort.ToLowerInvariant()) >= 0) {
